@@ -1,0 +1,11 @@
+using Oracle.ManagedDataAccess.Client;
+
+namespace marginstatement
+{
+    public partial class marginregulatorystatement : BLL.BllDisposable
+    {
+        public marginregulatorystatement()
+        {
+        }
+    }
+}
