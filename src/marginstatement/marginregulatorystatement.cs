@@ -6,7 +6,7 @@ using BLL;
 
 namespace marginstatement
 {
-    public class marginregulatorystatement : BllDisposable
+    public partial class marginregulatorystatement : BllDisposable
     {
         public DataTable Marginclientlist(DateTime tdTransactiondate, DateTime tdTranlessdate, Ldcommon.ldclasslibrary loLdcommon, int tnAngleselection, int tnDatasessionid, string tcClientfilter, string tcClientnamefilter, int tnEconfirmflag,
             int tnPrintonlybounced, int tnPrintonlyFailures, int tnIgnoreinstitution, LdAddon.ldclasslibrary loLdAddon, DateTime tdVardate, int tnSegment, int tnExcludecommodityclients = 0, int tnIgnoreSebimtf = 0)

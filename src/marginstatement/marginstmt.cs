@@ -5,7 +5,7 @@ using System.Data;
 
 namespace marginstatement
 {
-    public class marginregulatorystatement : BLL.BllDisposable
+    public partial class marginregulatorystatement : BLL.BllDisposable
     {
 
 

@@ -8,7 +8,7 @@ using LdAddon;
 using DatabaseLayer;
 namespace marginstatement
 {
-    public class marginregulatorystatement : BLL.BllDisposable
+    public partial class marginregulatorystatement : BLL.BllDisposable
     {
         public DataTable Margincsvexport(int tnDatasessionid, string tcBackend, DateTime tdEnddate, DateTime tdTodaydate, DateTime tdBentopooldate, DateTime tdMarketdate, DateTime tdVardate, Ldcommon.ldclasslibrary loLdcommon, string tcFilepath, out string tcCsvfile, int tnScripvarmargin, LdAddon.ldclasslibrary loLdAddon, int tnIgnoreSebimtf)
         {

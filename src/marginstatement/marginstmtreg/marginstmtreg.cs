@@ -14,7 +14,7 @@ using Ldcommon;
 namespace marginstatement
 {
 
-    public class marginregulatorystatement : BllDisposable
+    public partial class marginregulatorystatement : BllDisposable
     {
         public void Marginexcircall_ledgerbreakup(DateTime tdTodaydate, string tcClientfilter, ldclasslibrary loLdcommon,
             int tnIgnoreSebimtf, string tcClientlistfilter, ref DataTable tblLedbal, int tnClearbalance,

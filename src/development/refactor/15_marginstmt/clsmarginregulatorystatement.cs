@@ -95,11 +95,11 @@ namespace marginstatement
 
                 if (tnPersonalvalfactor == 1)
                 {
-                    lcStmt += " ) D where  d.Branch_cd||d.party_cd = e.clientcode ";
+                    lcStmt += " ) D where  d.Branch_cd = e.clientcode ";
                 }
                 else
                 {
-                    lcStmt += " ) D where  d.Branch_cd||d.party_cd(+) = e.clientcode ";
+                    lcStmt += " ) D where  d.Branch_cd(+) = e.clientcode ";
                 }
 
                 #endregion personal valfactor statements division
@@ -161,7 +161,7 @@ namespace marginstatement
 
                 lcStmt = lcStmt + " order by M.Clientcode, M.Client_segment ";
 
-                using (apce.OracleDataAdapter loAdapter = loLdcommon.moDataadapter = new apce.OracleDataAdapter(lcStmt, "user id=" + loLdcommon.gcSqlsource + "/" + loLdcommon.gcUserid + "; password=" + loLdcommon.gcPassword + "; Pooling = false;"))
+                using (apce.OracleDataAdapter loAdapter = loLdcommon.moDataadapter = new apce.OracleDataAdapter(lcStmt, "Data Source=" + loLdcommon.gcSqlsource + "; user id=" + loLdcommon.gcUserid + "; password=" + loLdcommon.gcPassword + "; Pooling = false;"))
                 {
                     loLdcommon.moDataadapter.Fill(tblCuspabrvalue);
                 }

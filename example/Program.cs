@@ -1,0 +1,57 @@
+using System;
+using System.Data;
+using marginstatement;
+using Oracle.ManagedDataAccess.Client;
+
+namespace example
+{
+    // Calls each job of the library the way its caller does, on the rows of example/data.sql, and prints what came back.
+    internal static class Program
+    {
+        private static void Main()
+        {
+            DateTime ldToday = new DateTime(2026, 12, 10);
+            Ldcommon.ldclasslibrary loLdcommon = Login();
+
+            DataTable loCuspabrvalue = new DataTable();
+            new marginregulatorystatement().Marginexcircall_Cuspabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, "", ref loCuspabrvalue);
+            Print("J7 excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);
+        }
+
+        private static Ldcommon.ldclasslibrary Login()
+        {
+            Ldcommon.ldclasslibrary loLdcommon = new Ldcommon.ldclasslibrary
+            {
+                gcSqlsource = Environment.GetEnvironmentVariable("MARGIN_DATASOURCE") ?? "localhost:55432/margin",
+                gcUserid = "margin",
+                gcPassword = "margin",
+                gcFirmnumber = "1",
+                gcBranchid = "HO",
+                gcBranchcode = "HO",
+            };
+            loLdcommon.gcConn = new OracleConnection("Data Source=" + loLdcommon.gcSqlsource + ";User Id=" + loLdcommon.gcUserid + ";Password=" + loLdcommon.gcPassword);
+            loLdcommon.gcConn.Open();
+            return loLdcommon;
+        }
+
+        private static void Print(string tcJob, DataTable loTable, Ldcommon.ldclasslibrary loLdcommon)
+        {
+            Console.WriteLine("== " + tcJob);
+            if (loTable == null)
+            {
+                Console.WriteLine(loLdcommon.gcErrormessage);
+                return;
+            }
+            foreach (DataColumn loColumn in loTable.Columns)
+            {
+                Console.Write(loColumn.ColumnName + "\t");
+            }
+            Console.WriteLine();
+            foreach (DataRow loRow in loTable.Rows)
+            {
+                Console.WriteLine(string.Join("\t", loRow.ItemArray));
+            }
+            Console.WriteLine();
+        }
+    }
+}

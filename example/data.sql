@@ -1,0 +1,24 @@
+-- Rows for the example: firm 1, Thursday 10 December 2026.
+
+-- J7 excess collateral / call auction breakup
+delete from cm_sett_mst; delete from cm_cmbill_mst; delete from cm_bill_det;
+delete from fo_sett_mst; delete from fo_cmbill_mst; delete from fo_bill_det;
+delete from client_brok_det; delete from personalmar_hist_mst; delete from mrgemployee.collat_reduc_stmt;
+delete from materialized_col; delete from client_mst;
+insert into cm_sett_mst values ('2026235', 'N', 'NN');
+insert into cm_cmbill_mst values ('CM0001', 1, '10/12/2026', '2026235', 'N');
+insert into cm_bill_det values ('CM0001', 'MUM', 'A1001', 'INFY', 'EQ', 'Y', 250000, 40000),
+                               ('CM0001', 'MUM', 'A1002', 'TCS', 'EQ', 'Y', 120000, 20000),
+                               ('CM0001', 'PUN', 'P2001', 'ITC', 'EQ', 'Y', 80000, 0);
+insert into fo_sett_mst values ('F2026235', 'N', 'NN');
+insert into fo_cmbill_mst values ('FO0001', 1, '10/12/2026', 'F2026235', 'N');
+insert into fo_bill_det values ('FO0001', 'MUM', 'A1001', 'NIFTY26DECFUT', 'Y', 90000, 0);
+insert into client_brok_det values (1, 'MUM', 'A1001', 'N', '01/04/2026', '31/03/2027', 10),
+                                   (1, 'MUM', 'A1002', 'N', '01/04/2026', '31/03/2027', 0),
+                                   (1, 'PUN', 'P2001', 'N', '01/04/2026', '31/03/2027', 25);
+insert into mrgemployee.collat_reduc_stmt values ('MUMA1002', '09/12/2026', 75000);
+insert into materialized_col values ('PUNP2002', 'Non Normal/Specified', 15000, '10/12/2026', 'SO', 'NSE');
+insert into client_mst values (1, 'MUM', 'A1001', 'ASHA MEHTA', '01/04/2026', '31/03/2027', 'N'),
+                              (1, 'MUM', 'A1002', 'RAVI NAIR', '01/04/2026', '31/03/2027', 'N'),
+                              (1, 'PUN', 'P2001', 'SUNIL RAO', '01/04/2026', '31/03/2027', 'Y'),
+                              (1, 'PUN', 'P2002', 'MEERA IYER', '01/04/2026', '31/03/2027', 'N');
