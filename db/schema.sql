@@ -40,3 +40,22 @@ create table client_mst (
     firm_no integer, branch_cd varchar(10), party_cd varchar(20), party_name varchar(60), d_from date, d_to date,
     las_client varchar(1)
 );
+
+-- J4 margin position CSV export
+create schema custom;
+create table custom.trd_settlor (settlement_no varchar(20), market_id integer, market_type varchar(5), business_date date);
+create table temp_margin_position (
+    market_id integer, business_date date, app varchar(5),
+    company_code varchar(20), company_name varchar(60), party_code varchar(20), product varchar(10), symbol varchar(20),
+    series varchar(10), expirydate date, strikeprice double precision, optiontype varchar(5), mtmmargin double precision,
+    trm_expusr_buy_qty double precision, avg_usr_buy_rate double precision, usr_buy_val double precision,
+    trm_expusr_sell_qty double precision, avg_usr_sell_rate double precision, usr_sell_val double precision,
+    trm_expusr_nd_qty double precision, trm_expusr_nd_amt double precision,
+    pro_expusr_buy_qty double precision, avgpro_usr_buy_rate double precision, pro_usr_buy_val double precision,
+    pro_expusr_sell_qty double precision, avgpro_usr_sell_rate double precision, pro_usr_sell_val double precision,
+    pro_expusr_nd_qty double precision, pro_expusr_nd_amt double precision,
+    disp_opb_qty double precision, dsip_opb_rate double precision, disp_opb_amt double precision,
+    disp_cash_qty double precision, disp_cash_rate double precision, disp_cash_amt double precision,
+    disp_clb_qty double precision, disp_oclb_qty double precision, disp_oclb_rate double precision,
+    disp_oclb_port double precision, disp_oclb_amt double precision, elexp_fut_amt double precision, pnl_on_mtm double precision
+);

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using marginstatement;
 using Oracle.ManagedDataAccess.Client;
 
@@ -16,6 +17,12 @@ namespace example
             DataTable loCuspabrvalue = new DataTable();
             new marginregulatorystatement().Marginexcircall_Cuspabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, "", ref loCuspabrvalue);
             Print("J7 excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);
+
+            string lcCsvfile;
+            loLdcommon = Login();
+            DataTable loPositions = new marginregulatorystatement().Margincsvexport(1, "", ldToday, ldToday, ldToday, ldToday, ldToday, loLdcommon, "", out lcCsvfile, 0, new LdAddon.ldclasslibrary(), 0);
+            Print("J4 margin position CSV export", loPositions, loLdcommon);
+            Console.WriteLine("written to " + lcCsvfile + Environment.NewLine + File.ReadAllText(lcCsvfile));
         }
 
         private static Ldcommon.ldclasslibrary Login()

@@ -22,3 +22,16 @@ insert into client_mst values (1, 'MUM', 'A1001', 'ASHA MEHTA', '01/04/2026', '3
                               (1, 'MUM', 'A1002', 'RAVI NAIR', '01/04/2026', '31/03/2027', 'N'),
                               (1, 'PUN', 'P2001', 'SUNIL RAO', '01/04/2026', '31/03/2027', 'Y'),
                               (1, 'PUN', 'P2002', 'MEERA IYER', '01/04/2026', '31/03/2027', 'N');
+
+-- Settlement master of the day (J1, J2, J4)
+delete from settlement_master;
+insert into settlement_master values ('1', '10/12/2026', 'S2', 'A', 0, 'margin', 'MUM', '1');
+
+-- J4 margin position CSV export
+delete from custom.trd_settlor; delete from temp_margin_position;
+insert into custom.trd_settlor values ('2026235', 1, 'NR', '10/12/2026');
+insert into temp_margin_position (market_id, business_date, app, company_code, company_name, expirydate, mtmmargin,
+    trm_expusr_buy_qty, avg_usr_buy_rate, usr_buy_val, trm_expusr_sell_qty, avg_usr_sell_rate)
+    values (1, '10/12/2026', 'US', 'RELI', 'RELIANCE INDUSTRIES', '24/12/2026', 1500, 100, 2500, 250000, 0, 0),
+           (1, '10/12/2026', 'US', 'RELI', 'RELIANCE INDUSTRIES', '28/01/2027', -200, 0, 0, 0, 50, 2520),
+           (1, '10/12/2026', 'US', 'INFY', 'INFOSYS', '24/12/2026', 300, 40, 1800, 72000, 40, 1810);

@@ -2,6 +2,7 @@
 // It drops Oracle's (+) outer join marks, which PostgreSQL lacks: such a join is then an inner join.
 using System;
 using System.Data;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Npgsql;
 
@@ -23,7 +24,22 @@ namespace Oracle.ManagedDataAccess.Client
 
         public int Fill(DataTable loTable)
         {
-            return loAdapter.Fill(loTable);
+            int lnRows = loAdapter.Fill(loTable);
+            // PostgreSQL's date comes as DateOnly; Oracle's DATE comes as DateTime.
+            foreach (DataColumn loColumn in loTable.Columns.Cast<DataColumn>().Where(c => c.DataType == typeof(DateOnly)).ToList())
+            {
+                DataColumn loDatetime = loTable.Columns.Add(loColumn.ColumnName + "_datetime", typeof(DateTime));
+                foreach (DataRow loRow in loTable.Rows)
+                {
+                    loRow[loDatetime] = loRow[loColumn] is DateOnly ldDate ? ldDate.ToDateTime(TimeOnly.MinValue) : DBNull.Value;
+                }
+                int lnOrdinal = loColumn.Ordinal;
+                loTable.Columns.Remove(loColumn);
+                loDatetime.ColumnName = loColumn.ColumnName;
+                loDatetime.SetOrdinal(lnOrdinal);
+                loTable.AcceptChanges();
+            }
+            return lnRows;
         }
 
         public void Dispose()
