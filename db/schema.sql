@@ -59,3 +59,36 @@ create table temp_margin_position (
     disp_clb_qty double precision, disp_oclb_qty double precision, disp_oclb_rate double precision,
     disp_oclb_port double precision, disp_oclb_amt double precision, elexp_fut_amt double precision, pnl_on_mtm double precision
 );
+
+-- J3 ledger balance breakup: the company schema (gcCmpdbf) and the clearing schema (gcCerDbf)
+create schema cmpdbf;
+create table cmpdbf.ac_rpt (
+    entrydt date, tradedate date, vtyp integer, drcr varchar(1), cltcode varchar(20), party_code varchar(20),
+    acname varchar(100), particulars varchar(60), narration varchar(100), scrip_cd varchar(20), series varchar(5),
+    vamt double precision, isdefaultben integer, transfermode varchar(10)
+);
+-- read without its schema too, as through the login's synonym
+create view ac_rpt as select * from cmpdbf.ac_rpt;
+create table cmpdbf.client (party_code varchar(20), settflag varchar(1));
+create table cmpdbf.v_fo_vardtls (
+    party_code varchar(20), acname varchar(100), tradedate date, valuedate date, scrip_cd varchar(20), series varchar(5),
+    qty double precision, rate double precision, loginby varchar(5)
+);
+create table cmpdbf.v_varshare (
+    party_code varchar(20), cltcode varchar(20), acname varchar(100), entdt date, valuedate date, vtyp integer,
+    scrip_cd varchar(20), series varchar(5), qty double precision, varrate double precision
+);
+create table cmpdbf.v_eqcashtrade (
+    party_code varchar(20), tradedate date, scrip_cd varchar(20), series varchar(5), qty double precision,
+    rate double precision, total_trade_plus_tax double precision, loginby varchar(5)
+);
+create schema cerdbf;
+create table cerdbf.adm_varcl (party_code varchar(20), vardt date, maramt double precision, mrgntrflag varchar(1));
+create table cerdbf.bnkbal (
+    partycode varchar(20), valuedate date, creditdebit varchar(1), clearingbalance double precision,
+    isdefaultben integer, transfermode varchar(10)
+);
+create table cerdbf.adhocmargin (partycode varchar(20), valuedate date, mrgntrflag varchar(1), adhocmarginamount double precision);
+
+create function partyname(varchar) returns varchar
+    language sql stable as 'select max(party_name) from client_mst where party_cd = $1';

@@ -18,6 +18,10 @@ namespace example
             new marginregulatorystatement().Marginexcircall_Cuspabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, "", ref loCuspabrvalue);
             Print("J7 excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);
 
+            DataTable loLedbal = new DataTable();
+            new marginregulatorystatement().Marginexcircall_ledgerbreakup(ldToday, "", loLdcommon, 0, "", ref loLedbal, 0, ldToday.AddDays(-1), 0, 1);
+            Print("J3 ledger balance breakup, by product", loLedbal, loLdcommon);
+
             string lcCsvfile;
             loLdcommon = Login();
             DataTable loPositions = new marginregulatorystatement().Margincsvexport(1, "", ldToday, ldToday, ldToday, ldToday, ldToday, loLdcommon, "", out lcCsvfile, 0, new LdAddon.ldclasslibrary(), 0);
@@ -35,6 +39,8 @@ namespace example
                 gcFirmnumber = "1",
                 gcBranchid = "HO",
                 gcBranchcode = "HO",
+                gcCmpdbf = "cmpdbf",
+                gcCerDbf = "cerdbf",
             };
             loLdcommon.gcConn = new OracleConnection("Data Source=" + loLdcommon.gcSqlsource + ";User Id=" + loLdcommon.gcUserid + ";Password=" + loLdcommon.gcPassword);
             loLdcommon.gcConn.Open();

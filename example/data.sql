@@ -35,3 +35,15 @@ insert into temp_margin_position (market_id, business_date, app, company_code, c
     values (1, '10/12/2026', 'US', 'RELI', 'RELIANCE INDUSTRIES', '24/12/2026', 1500, 100, 2500, 250000, 0, 0),
            (1, '10/12/2026', 'US', 'RELI', 'RELIANCE INDUSTRIES', '28/01/2027', -200, 0, 0, 0, 50, 2520),
            (1, '10/12/2026', 'US', 'INFY', 'INFOSYS', '24/12/2026', 300, 40, 1800, 72000, 40, 1810);
+
+-- J3 ledger balance breakup (company schema cmpdbf, clearing schema cerdbf)
+delete from cmpdbf.ac_rpt; delete from cmpdbf.client; delete from cmpdbf.v_fo_vardtls; delete from cmpdbf.v_varshare; delete from cmpdbf.v_eqcashtrade;
+delete from cerdbf.adm_varcl; delete from cerdbf.bnkbal; delete from cerdbf.adhocmargin;
+insert into cmpdbf.ac_rpt (entrydt, vtyp, drcr, cltcode, party_code, acname, particulars, narration, scrip_cd, series, vamt, isdefaultben) values
+    ('10/12/2026', 18, 'B', 'A1001', 'A1001', 'ASHA MEHTA', 'DR FUND OBLIGATION', 'BILL', 'INFY', 'EQ', 48000, 1),
+    ('10/12/2026', 18, 'S', 'A1002', 'A1002', 'RAVI NAIR', 'CR FUND OBLIGATION', 'BILL', 'TCS', 'EQ', 35000, 1);
+insert into cerdbf.adm_varcl values ('A1001', '09/12/2026', 9600, 'D');
+insert into cerdbf.bnkbal values ('P2001', '09/12/2026', 'C', 125000, 1, 'NE1');
+insert into cerdbf.adhocmargin values ('A1002', '10/12/2026', 'D', 5000);
+insert into cmpdbf.v_fo_vardtls values ('A1001', 'ASHA MEHTA', '10/12/2026', '10/12/2026', 'NIFTY', 'FUT', -25, 240, 'RM');
+insert into cmpdbf.v_eqcashtrade values ('P2001', '10/12/2026', 'ITC', 'EQ', -100, 410, 41050, 'BK');

@@ -55,7 +55,7 @@ namespace marginstatement
                 }
                 if (!string.IsNullOrEmpty(tcClientfilter))
                 {
-                    lcClientfilter = " and a.party_code in (" + tcClientfilter.Replace("~", "','") + ")";
+                    lcClientfilter = " and party_code in (" + tcClientfilter.Replace("~", ",") + ")";
                 }
 
                 lcSql = tcClientlistfilter;
@@ -69,7 +69,7 @@ namespace marginstatement
                     lcSql += ", substr(acname,1,50) as acname, cltcode ,cltcode as party_code ";
                     lcSql += " from " + loLdcommon.gcCmpdbf + ".ac_rpt where 1=1 ";
                     lcSql += " and trunc(entrydt) = to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') group by entrydt,drcr, cltcode,substr(acname,1,50) ,cltcode  having sum(vamt)>0 ";
-                    lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcBenafilter + " AND VTYP IN(18,19,20) )" + lcClientfilter;
+                    lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcBenafilter + " AND VTYP IN(18,19,20) )" + lcClientfilter.Replace("party_code", "cltcode");
 
                     lcSql += " union ";
                     lcSql += " select entrydt as entd, drcr, cltcode as party_code,";
@@ -80,7 +80,7 @@ namespace marginstatement
                     lcSql += ", substr(acname,1,50) as acname, cltcode ,cltcode as party_code ";
                     lcSql += " from " + loLdcommon.gcCmpdbf + ".ac_rpt where 1=1 ";
                     lcSql += " and trunc(entrydt) = to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') group by entrydt,drcr, cltcode,substr(acname,1,50) ,cltcode  having sum(vamt)>0 ";
-                    lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcBenafilter + " AND VTYP IN(18,19,20) )" + lcClientfilter;
+                    lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcBenafilter + " AND VTYP IN(18,19,20) )" + lcClientfilter.Replace("party_code", "cltcode");
                     lcSql += " union ";
                     lcSql += " select trunc(vardt) as entd,'D' as drcr, party_code,";
                     lcSql += " sum(maramt) as buyamt";
@@ -102,11 +102,11 @@ namespace marginstatement
                     lcSql += " sum(clearingbalance) as buyamt";
                     lcSql += ", substr(partyname(partycode),1,50) as acname, partycode as cltcode ,partycode as party_code ";
                     lcSql += " from " + loLdcommon.gcCerDbf + ".bnkbal b  where 1 = 1 ";
-                    lcSql = lcSql + " and valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcClientfilter;
+                    lcSql = lcSql + " and valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcClientfilter.Replace("party_code", "partycode");
                     lcSql = lcSql + " and partycode not in (select party_code from " + loLdcommon.gcCerDbf + ".adm_varcl where   vardt <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and maramt>0 ) " + lcBenafilter;
                     lcSql += " group by partycode,creditdebit ";
                     lcSql += " having sum(clearingbalance)>0 ";
-                    lcSql += " order by party_code ";
+                    lcSql += " order by cltcode ";
                 }
                 else
                 {
@@ -116,11 +116,11 @@ namespace marginstatement
                     lcSql += " when vtyp=18 and vamt>0 and drcr='B'	and particulars  in('DR FUND OBLIGATION') THEN vamt";
                     lcSql += " when vtyp=18 and vamt>0  and drcr='B'	and particulars not in('CR FUND OBLIGATION','DR FUND OBLIGATION','OB') THEN vamt end ) as buyamt";
                     lcSql += ", substr(acname,1,50) as acname, cltcode,cltcode as party_code ";
-                    lcSql += ", scrip_cd, series,'"+ tdTodaydate.ToString("dd/MM/yyyy") + "' as valuedate ";
+                    lcSql += ", scrip_cd, series,to_date('"+ tdTodaydate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy') as valuedate ";
                     lcSql += ",sum(case when vtyp=18 and vamt>0 and drcr='B'	and particulars not in('CR FUND OBLIGATION','DR FUND OBLIGATION','OB') THEN 0 else vamt end ) as drvamt";
                     lcSql += " from " + loLdcommon.gcCmpdbf + ".ac_rpt where 1=1 ";
                     lcSql += " and trunc(entrydt) = to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') group by entrydt,drcr, cltcode,substr(acname,1,50) ,cltcode,scrip_cd, series  having sum(vamt)>0 ";
-                    lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcBenafilter + " AND VTYP IN(18,19,20) )" + lcClientfilter;
+                    lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcBenafilter + " AND VTYP IN(18,19,20) )" + lcClientfilter.Replace("party_code", "cltcode");
 
                     lcSql += " union ";
                     lcSql += " select entrydt as entd, drcr, cltcode as party_code,";
@@ -129,17 +129,17 @@ namespace marginstatement
                     lcSql += " when vtyp=18 and vamt>0 and drcr='S'	and particulars  in('DR FUND OBLIGATION') THEN vamt";
                     lcSql += " when vtyp=18 and vamt>0  and drcr='S'	and particulars not in('CR FUND OBLIGATION','DR FUND OBLIGATION','OB') THEN vamt end ) as buyamt";
                     lcSql += ", substr(acname,1,50) as acname, cltcode ,cltcode as party_code ";
-                    lcSql += ", scrip_cd, series,'" + tdTodaydate.ToString("dd/MM/yyyy") + "' as valuedate ";
+                    lcSql += ", scrip_cd, series,to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy') as valuedate ";
                     lcSql += ",sum(case when vtyp=18 and vamt>0 and drcr='B'	and particulars not in('CR FUND OBLIGATION','DR FUND OBLIGATION','OB') THEN 0 else vamt end ) as drvamt";
                     lcSql += " from " + loLdcommon.gcCmpdbf + ".ac_rpt where 1=1 ";
                     lcSql += " and trunc(entrydt) = to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') group by drcr, cltcode ,entrydt, cltcode,substr(acname,1,50) ,cltcode,scrip_cd, series  having sum(vamt)>0 ";
-                    lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy')  " + lcBenafilter + " AND VTYP IN(18,19,20))" + lcClientfilter;
+                    lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy')  " + lcBenafilter + " AND VTYP IN(18,19,20))" + lcClientfilter.Replace("party_code", "cltcode");
                     lcSql += " union ";
                     lcSql += " select trunc(valuedate) as entd,'D' as drcr, partycode,";
                     lcSql += " sum(adhocmarginamount) as buyamt";
                     lcSql += ", substr(partyname(partycode),1,50) as acname, partycode as cltcode ,partycode as party_code ";
                     lcSql += ",'' as scrip_cd,'' as series, valuedate ";
-                    lcSql += ",sum(case when valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and b.party_code not in (select a.party_code from " + loLdcommon.gcCerDbf + ".adm_varcl b where  vardt <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and mrgntrflag='D' ) then adhocmarginamount else 0 end) as drvamt ";
+                    lcSql += ",sum(case when valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and b.partycode not in (select b.party_code from " + loLdcommon.gcCerDbf + ".adm_varcl b where  vardt <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and mrgntrflag='D' ) then adhocmarginamount else 0 end) as drvamt ";
                     lcSql += " from " + loLdcommon.gcCerDbf + ".adhocmargin b  where 1 = 1 AND mrgntrflag='D' and valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') ";
                     lcSql += " group by trunc(valuedate) ,partycode,valuedate ";
                     lcSql += " having sum(adhocmarginamount)>0 ";
@@ -149,7 +149,7 @@ namespace marginstatement
                     lcSql += " sum(adhocmarginamount) as buyamt";
                     lcSql += ", substr(partyname(partycode),1,50) as acname, partycode as cltcode ,partycode as party_code ";
                     lcSql += ",'' as scrip_cd,'' as series, valuedate ";
-                    lcSql += ",sum(case when valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and b.party_code not in (select a.party_code from " + loLdcommon.gcCerDbf + ".adm_varcl b where  vardt <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and mrgntrflag='C' ) then adhocmarginamount else 0 end) as drvamt ";
+                    lcSql += ",sum(case when valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and b.partycode not in (select b.party_code from " + loLdcommon.gcCerDbf + ".adm_varcl b where  vardt <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and mrgntrflag='C' ) then adhocmarginamount else 0 end) as drvamt ";
                     lcSql += " from " + loLdcommon.gcCerDbf + ".adhocmargin b  where 1 = 1  AND mrgntrflag='C' and valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') ";
                     lcSql += " group by trunc(valuedate) ,partycode,valuedate ";
                     lcSql += " having sum(adhocmarginamount)>0 ";
@@ -161,7 +161,7 @@ namespace marginstatement
                     lcSql += ",sum(case when valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy')  and b.partycode not in (select party_code from " + loLdcommon.gcCerDbf + ".adm_varcl where   vardt <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and maramt>0 ) then clearingbalance else 0 end ) as drvamt ";
 
                     lcSql += " from " + loLdcommon.gcCerDbf + ".bnkbal b  where 1 = 1 ";
-                    lcSql = lcSql + " and valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcClientfilter;
+                    lcSql = lcSql + " and valuedate <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') " + lcClientfilter.Replace("party_code", "partycode");
                     lcSql = lcSql + " and partycode not in (select party_code from " + loLdcommon.gcCerDbf + ".adm_varcl where   vardt <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') and maramt>0 )" + lcBenafilter;
                     lcSql += " group by partycode,creditdebit,valuedate ";
                     lcSql += " having sum(clearingbalance)>0 ";
@@ -211,9 +211,9 @@ namespace marginstatement
                     lcSql += ",scrip_cd,series,entrydt as valuedate ";
                     lcSql += ",vamt  as v_trdamt";
                     lcSql += " from ac_rpt u  where 1 = 1  and  entrydt <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy')  and vtyp=20 and narration like '%OB%' AND scrip_cd NOT IN('MTM_FUTURES','MTM_OPTFUT') " + lcClientfilter;
-                    lcSql += " group by trunc(entrydt) ,drcr, U.party_code,scrip_cd,series,tradedate  , vamt  ";
+                    lcSql += " group by entrydt ,drcr, U.party_code,scrip_cd,series,tradedate  , vamt  ";
                     lcSql += " having sum(vamt)>0  ";
-                    lcSql += " order by party_code ";
+                    lcSql += " order by cltcode ";
                 }
                 using (loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, "Data Source=" + loLdcommon.gcSqlsource + ";User Id=" + loLdcommon.gcUserid + ";Password=" + loLdcommon.gcPassword))
                 {
