@@ -9,7 +9,7 @@ create table settlement_master (
     mtu_amount double precision,
     loginname varchar(30),
     subho varchar(20),
-    hierarchylevel varchar(20)
+    hierarchylevel integer
 );
 
 -- J7 excess collateral / call auction breakup
@@ -92,3 +92,36 @@ create table cerdbf.adhocmargin (partycode varchar(20), valuedate date, mrgntrfl
 
 create function partyname(varchar) returns varchar
     language sql stable as 'select max(party_name) from client_mst where party_cd = $1';
+
+-- J2 digital statement list
+create table marginreport_humo_rs (
+    firmnumber varchar(10), branchho varchar(100), branchsubho varchar(30), familyho varchar(30), fh varchar(30),
+    loginname varchar(60), dealingofficename varchar(60), clientname varchar(100), clienttype varchar(20),
+    bitclientfinancier varchar(1), clientemailaddress varchar(100), firmgmailid varchar(100), uploadsource varchar(10),
+    instrumentname varchar(60), nameofthescrip varchar(60), transactiondate date, slipno varchar(20), referenceid varchar(20),
+    quantity double precision, rate double precision, tradedvalue double precision, totalamount double precision,
+    bouncedstatus varchar(1), brokeragepaid varchar(1), basicfinderpaid varchar(1), basicamount double precision,
+    nscsegment varchar(30), regsegment varchar(30), dealersubbookid varchar(20), dealinginstructionsuserremarks varchar(200),
+    panimagefile varchar(100), cdsliimagefile varchar(100), selfdeclarationimage varchar(100), humoreport varchar(100),
+    printflag varchar(1), profunadviceonline varchar(1), adviceprint varchar(1), printedstatus varchar(1),
+    phoneordertype varchar(1), dealclosuredate date
+);
+create table bitstest_hierarchy_pb (
+    firmnumber varchar(10), subho varchar(30), loginname varchar(60), ln varchar(60), hierarchylevel integer,
+    uploadsource varchar(10), dealclosuredate date
+);
+create table clientcontacts (
+    firmnumber varchar(10), refslipno varchar(20), ordersubbookid varchar(20), ordertransactiondate date, dealclosuredate date
+);
+create table clienthead (
+    firmnumber varchar(10), slipno varchar(20), loginname varchar(60), transactiondate date, profunadviceonline varchar(1),
+    adviceprint varchar(1)
+);
+create table clientexchange (firmnumber varchar(10), clientcode varchar(30), exchange varchar(10));
+create table branchho (firmnumber varchar(10), login varchar(30), branchho varchar(100), familyho varchar(30), fh varchar(30));
+create table finmasterattempts (
+    firmnumber varchar(10), financialyear varchar(10), pdffilename varchar(200), weburl varchar(200), assignhelper varchar(30),
+    stmtdate date, status varchar(10), firmname varchar(100), errormessage varchar(200), pushedtoserver varchar(400),
+    attachment varchar(200), shfilepath varchar(200), emailid varchar(100), stmtoption varchar(30), referenceid varchar(20),
+    sendingcategory integer, subject varchar(200), body varchar(400), slipno varchar(20), save varchar(3)
+);

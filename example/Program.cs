@@ -18,6 +18,14 @@ namespace example
             new marginregulatorystatement().Marginexcircall_Cuspabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, "", ref loCuspabrvalue);
             Print("J7 excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);
 
+            string lcFilepath = Path.Combine(Path.GetTempPath(), "margin-statements");
+            File.WriteAllText(lcFilepath + @"\2026_12_10_1_0_1_0_MUMSTMTEQUITIES CASH_7001MS1.pdf_1", "");
+            loLdcommon.gcBranchid = "HEAD";
+            DataTable loDigitallist = new marginregulatorystatement().Marginclientdigitallist(ldToday, ldToday.AddDays(-1), loLdcommon, 0, 1, "", "", 0, "ORBIT_PROVIDER", lcFilepath,
+                0, 0, 0, new LdAddon.ldclasslibrary(), ldToday, 0, 0, 0);
+            Print("J2 digital statement list", loDigitallist, loLdcommon);
+
+            loLdcommon = Login();
             DataTable loLedbal = new DataTable();
             new marginregulatorystatement().Marginexcircall_ledgerbreakup(ldToday, "", loLdcommon, 0, "", ref loLedbal, 0, ldToday.AddDays(-1), 0, 1);
             Print("J3 ledger balance breakup, by product", loLedbal, loLdcommon);

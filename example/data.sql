@@ -23,9 +23,19 @@ insert into client_mst values (1, 'MUM', 'A1001', 'ASHA MEHTA', '01/04/2026', '3
                               (1, 'PUN', 'P2001', 'SUNIL RAO', '01/04/2026', '31/03/2027', 'Y'),
                               (1, 'PUN', 'P2002', 'MEERA IYER', '01/04/2026', '31/03/2027', 'N');
 
--- Settlement master of the day (J1, J2, J4)
+-- Settlement master of the day and the day before (J1, J2, J4)
 delete from settlement_master;
-insert into settlement_master values ('1', '10/12/2026', 'S2', 'A', 0, 'margin', 'MUM', '1');
+insert into settlement_master values ('1', '10/12/2026', 'S2', 'A', 0, 'BRANCHHO', 'MUM', 1), ('1', '10/12/2026', 'S9', 'B', 20, 'ALL CLIENTS', 'PUN', 2),
+                                     ('1', '09/12/2026', 'S2', 'A', 0, 'BRANCHHO', 'MUM', 1);
+
+-- J2 digital statement list
+delete from bitstest_hierarchy_pb; delete from marginreport_humo_rs; delete from clientcontacts; delete from branchho;
+insert into bitstest_hierarchy_pb values ('1', 'MUM', 'BRANCHHO', null, 1, 'FRAME', null), ('1', 'PUN', 'ALL CLIENTS', null, 2, 'FRAME', null);
+insert into marginreport_humo_rs (firmnumber, branchho, branchsubho, familyho, fh, loginname, clientname, clientemailaddress, nameofthescrip,
+    dealinginstructionsuserremarks, transactiondate, slipno, referenceid, regsegment, dealersubbookid, printflag, profunadviceonline, adviceprint, printedstatus)
+    values ('1', 'MUM', 'MUM', 'MUM', 'MUM', 'BRANCHHO', 'ASHA MEHTA', 'asha@example.com', 'INFY', 'margin statement', '10/12/2026', '7001', 'MS1', 'EQUITIES CASH', 'NORMAL', 'N', 'N', 'Y', 'Y'),
+           ('1', 'MUM', 'MUM', 'MUM', 'MUM', 'BRANCHHO', 'ASHA MEHTA', 'asha@example.com', 'NIFTY', 'margin statement', '10/12/2026', '7002', 'MS2', 'F&O', 'NORMAL', 'N', 'N', 'Y', 'Y'),
+           ('1', 'PUN', 'PUN', 'PUN', 'PUN', 'ALL CLIENTS', 'MEERA IYER', 'meera@example.com', 'TCS', 'margin statement', '10/12/2026', '7003', 'MS3', 'EQUITIES CASH', 'NORMAL', 'N', 'N', 'Y', 'Y');
 
 -- J4 margin position CSV export
 delete from custom.trd_settlor; delete from temp_margin_position;

@@ -217,9 +217,9 @@ namespace marginstatement
                             int i = 1;
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcSqlhoname = " BranchHo in (''";
-                                lcSqlfamilyname = " FamilyHo in (''";
-                                lcSqlfamilyaddress = " Fh in (''";
+                                lcSqlhoname = " and BranchHo in (''";
+                                lcSqlfamilyname = " and FamilyHo in (''";
+                                lcSqlfamilyaddress = " and Fh in (''";
                                 i = 0;
                                 for (; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
@@ -230,9 +230,9 @@ namespace marginstatement
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim() != "")
                                         {
-                                            lcSqlhoname = lcSqlhoname + ",";
-                                            lcSqlfamilyname = lcSqlfamilyname + ",";
-                                            lcSqlfamilyaddress = lcSqlfamilyaddress + ",";
+                                            lcSqlhoname = lcSqlhoname + " ";
+                                            lcSqlfamilyname = lcSqlfamilyname + " ";
+                                            lcSqlfamilyaddress = lcSqlfamilyaddress + " ";
                                         }
                                         else
                                         {
@@ -299,19 +299,19 @@ namespace marginstatement
                             }
                             else
                             {
-                                lcSqlhoname = "substr( BranchHo,1,60) in ( \r\n\r\n";
+                                lcSqlhoname = " and substr( BranchHo,1,60) in ( \r\n\r\n";
 
                                 lcSqlhoname = lcSqlhoname + " select substr( BranchHo,1,60) from BranchHo where firmnumber = '" + loLdcommon.gcFirmnumber + "' and login = '" + loLdcommon.gcUserid + "' ";
                                 lcSqlhoname = lcSqlhoname +
                                     " )";
 
-                                lcSqlfamilyname = "substr( FamilyHo,1,60) in ( \r\n\r\n";
+                                lcSqlfamilyname = " and substr( FamilyHo,1,60) in ( \r\n\r\n";
 
                                 lcSqlfamilyname = lcSqlfamilyname + " select substr( FamilyHo,1,60) from BranchHo where firmnumber = '" + loLdcommon.gcFirmnumber + "' and login = '" + loLdcommon.gcUserid + "' ";
                                 lcSqlfamilyname = lcSqlfamilyname +
                                     " )";
 
-                                lcSqlfamilyaddress = "substr( fh,1,60) in ( \r\n\r\n";
+                                lcSqlfamilyaddress = " and substr( fh,1,60) in ( \r\n\r\n";
 
                                 lcSqlfamilyaddress = lcSqlfamilyaddress + " select substr( fh,1,60) from BranchHo where firmnumber = '" + loLdcommon.gcFirmnumber + "' and login = '" + loLdcommon.gcUserid + "' ";
                                 lcSqlfamilyaddress = lcSqlfamilyaddress +
@@ -321,9 +321,9 @@ namespace marginstatement
                         }
                         else
                         {
-                            lcSqlhoname = "BranchHo = '" + loLdcommon.gcBranchcode + "'";
-                            lcSqlfamilyname = "FamilyHo = '" + loLdcommon.gcBranchcode + "'";
-                            lcSqlfamilyaddress = "fh = '" + loLdcommon.gcBranchcode + "'";
+                            lcSqlhoname = " and BranchHo = '" + loLdcommon.gcBranchcode + "'";
+                            lcSqlfamilyname = " and FamilyHo = '" + loLdcommon.gcBranchcode + "'";
+                            lcSqlfamilyaddress = " and fh = '" + loLdcommon.gcBranchcode + "'";
                         }
 
                     }
@@ -420,7 +420,7 @@ namespace marginstatement
                         {
                             lchofilter += " and s.dealersubbookid <> 'MTF' and s.loginname not like '%~NONSEBIMTF%'";
                         }
-                        lchofilter += " ) ";
+                        lchofilter += " )) ";
                     }
                     else
                     {
