@@ -125,3 +125,32 @@ create table finmasterattempts (
     attachment varchar(200), shfilepath varchar(200), emailid varchar(100), stmtoption varchar(30), referenceid varchar(20),
     sendingcategory integer, subject varchar(200), body varchar(400), slipno varchar(20), save varchar(3)
 );
+
+-- J1 client list for margin statements
+create table margin_settlement_nse (
+    bse_branchcode varchar(10), fts_clientcode varchar(20), transaction_date date, statement_settlement_code varchar(20),
+    introducer_flag varchar(1), mtu_amount double precision, statement_segment_reference varchar(10)
+);
+create table transaction_client_info (
+    bse_branchcode varchar(10), fts_clientcode varchar(20), transaction_date date, active_date date, active_flag varchar(1),
+    cash_flag varchar(1)
+);
+create table account_client_detail (firm_number varchar(10), bse_branchcode varchar(10), fts_clientcode varchar(20), default_segmentid varchar(10));
+create table admin_client_role (
+    bse_branchcode varchar(10), fts_clientcode varchar(20), fts_clientname varchar(100), fts_email1 varchar(100),
+    fts_institutionflag varchar(1), dp_boinstitution varchar(1), bse_regstatement varchar(1), bse_mfssstatement varchar(1)
+);
+create table langwise_statement_template (
+    firm_number varchar(10), statement_description varchar(60), display_flag integer,
+    for_ura_debit_balance_please_contact varchar(200), pms_pr varchar(200), customer_service_helpline varchar(200),
+    our_contact_info varchar(200), hofirmlvl varchar(200), owner_half varchar(200)
+);
+create table langwise_statement_sub_template (
+    firm_number varchar(10), branch_code varchar(10), client_code varchar(20), list_flag integer, display_flag integer
+);
+create table accnt_titles_dly (
+    segment_type integer, account_type varchar(5), branch_code varchar(10), client_code varchar(20), account_name varchar(100),
+    account_number varchar(30), expiry_date date, netdebitorcreditwithcode varchar(60), the_balance_is_made_up varchar(200),
+    the_balance_is varchar(60), thebalanceismadeupdefinition varchar(200), debitorcreditwordcash varchar(20),
+    debitorcreditwordfo varchar(20), netdebitcreditword varchar(20)
+);

@@ -14,6 +14,9 @@ namespace example
             DateTime ldToday = new DateTime(2026, 12, 10);
             Ldcommon.ldclasslibrary loLdcommon = Login();
 
+            DataTable loClients = new marginregulatorystatement().Marginclientlist(ldToday, ldToday.AddDays(-1), loLdcommon, 1, 1, "", "", 0, 0, 0, 0, new LdAddon.ldclasslibrary(), ldToday, 0);
+            Print("J1 client list for margin statements", loClients, loLdcommon);
+
             DataTable loCuspabrvalue = new DataTable();
             new marginregulatorystatement().Marginexcircall_Cuspabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, "", ref loCuspabrvalue);
             Print("J7 excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);

@@ -26,7 +26,20 @@ insert into client_mst values (1, 'MUM', 'A1001', 'ASHA MEHTA', '01/04/2026', '3
 -- Settlement master of the day and the day before (J1, J2, J4)
 delete from settlement_master;
 insert into settlement_master values ('1', '10/12/2026', 'S2', 'A', 0, 'BRANCHHO', 'MUM', 1), ('1', '10/12/2026', 'S9', 'B', 20, 'ALL CLIENTS', 'PUN', 2),
+                                     ('1', '10/12/2026', 'S7', 'X', 0, 'BRANCHHO', 'MUM', 1),
                                      ('1', '09/12/2026', 'S2', 'A', 0, 'BRANCHHO', 'MUM', 1);
+
+-- J1 client list: A1002 is left out by the settlement code S7, P2002 comes in through the flag B code S9
+delete from margin_settlement_nse; delete from transaction_client_info; delete from account_client_detail; delete from admin_client_role;
+delete from langwise_statement_template; delete from langwise_statement_sub_template; delete from accnt_titles_dly;
+insert into margin_settlement_nse values ('MUM', 'A1001', '10/12/2026', 'S1', 'N', 0, 'EQ'), ('MUM', 'A1002', '10/12/2026', 'S7', 'X', 0, 'EQ'),
+    ('PUN', 'P2002', '10/12/2026', 'S9', 'B', 20, 'EQ');
+insert into transaction_client_info values ('MUM', 'A1001', '10/12/2026', null, '0', '1'), ('MUM', 'A1002', '10/12/2026', null, '0', '1'),
+    ('PUN', 'P2002', '10/12/2026', null, '0', '1');
+insert into account_client_detail values ('1', 'MUM', 'A1001', 'EQ'), ('1', 'MUM', 'A1002', 'EQ'), ('1', 'PUN', 'P2002', 'EQ');
+insert into admin_client_role values ('MUM', 'A1001', 'ASHA MEHTA', 'asha@example.com', 'N', 'I', 'Y', 'N'),
+    ('MUM', 'A1002', 'RAVI NAIR', 'ravi@example.com', 'N', 'I', 'Y', 'N'), ('PUN', 'P2002', 'MEERA IYER', 'meera@example.com', 'N', 'I', 'N', 'Y');
+insert into langwise_statement_sub_template values ('1', 'MUM', 'A1001', 1, 1), ('1', 'MUM', 'A1002', 1, 1), ('1', 'PUN', 'P2002', 1, 1);
 
 -- J2 digital statement list
 delete from bitstest_hierarchy_pb; delete from marginreport_humo_rs; delete from clientcontacts; delete from branchho;

@@ -119,9 +119,9 @@ namespace marginstatement
                                                     {
                                                         lcTmpGrp2 = lcTmpGrp2 + " ";
                                                     }
-                                                    lcTmpGrp2 = lcTmpGrp2 + "''" + Convert.ToString(loTemp.Rows[alpha]["STATEMENT_SETTLEMENT_CODE"]) + "''";
-                                                    lcTmpGrp2 = lcTmpGrp2 + ",''" + Convert.ToString(loTemp.Rows[alpha]["introducer_flag"]) + "''";
-                                                    lcTmpGrp2 = lcTmpGrp2 + ",''" + Convert.ToString(Convert.ToDouble(loTemp.Rows[alpha]["mtu_amount"])) + "''";
+                                                    lcTmpGrp2 = lcTmpGrp2 + "'" + Convert.ToString(loTemp.Rows[alpha]["STATEMENT_SETTLEMENT_CODE"]);
+                                                    lcTmpGrp2 = lcTmpGrp2 + ":" + Convert.ToString(loTemp.Rows[alpha]["introducer_flag"]);
+                                                    lcTmpGrp2 = lcTmpGrp2 + ":" + Convert.ToString(Convert.ToDouble(loTemp.Rows[alpha]["mtu_amount"])) + "'";
                                                     IsAddSeparator_SB = true;
                                                 }
                                                 else
@@ -134,9 +134,9 @@ namespace marginstatement
                                                     {
                                                         lcTmpGrp1 = lcTmpGrp1 + " ";
                                                     }
-                                                    lcTmpGrp1 = lcTmpGrp1 + "''" + Convert.ToString(loTemp.Rows[alpha]["STATEMENT_SETTLEMENT_CODE"]) + "''";
-                                                    lcTmpGrp1 = lcTmpGrp1 + ",''" + Convert.ToString(loTemp.Rows[alpha]["introducer_flag"]) + "''";
-                                                    lcTmpGrp1 = lcTmpGrp1 + ",''" + Convert.ToString(Convert.ToDouble(loTemp.Rows[alpha]["mtu_amount"])) + "''";
+                                                    lcTmpGrp1 = lcTmpGrp1 + "'" + Convert.ToString(loTemp.Rows[alpha]["STATEMENT_SETTLEMENT_CODE"]);
+                                                    lcTmpGrp1 = lcTmpGrp1 + ":" + Convert.ToString(loTemp.Rows[alpha]["introducer_flag"]);
+                                                    lcTmpGrp1 = lcTmpGrp1 + ":" + Convert.ToString(Convert.ToDouble(loTemp.Rows[alpha]["mtu_amount"])) + "'";
                                                     IsAddSeparator_SA = true;
                                                 }
 
@@ -163,11 +163,11 @@ namespace marginstatement
                 }
                 if (lcTmpGrp1 == string.Empty)
                 {
-                    lcTmpGrp1 = lcTmpGrp1 + " '' '' '' ";
+                    lcTmpGrp1 = lcTmpGrp1 + " '''''' ";
                 }
                 if (lcTmpGrp2 == string.Empty)
                 {
-                    lcTmpGrp2 = lcTmpGrp2 + " '' '' '' ";
+                    lcTmpGrp2 = lcTmpGrp2 + " '''''' ";
                 }
                 if (IsAddSeparator_SB)
                 {
@@ -238,11 +238,11 @@ namespace marginstatement
                                                     }
                                                     else
                                                     {
-                                                        lcTmpGrp3 = lcTmpGrp3 + " ";
+                                                        lcTmpGrp3 = lcTmpGrp3 + ",";
                                                     }
-                                                    lcTmpGrp3 = lcTmpGrp3 + "''" + Convert.ToString(loTemp.Rows[alpha]["STATEMENT_SETTLEMENT_CODE"]) + "''";
-                                                    lcTmpGrp3 = lcTmpGrp3 + ",''" + Convert.ToString(loTemp.Rows[alpha]["introducer_flag"]) + "''";
-                                                    lcTmpGrp3 = lcTmpGrp3 + ",''" + Convert.ToString(Convert.ToDouble(loTemp.Rows[alpha]["mtu_amount"])) + "''";
+                                                    lcTmpGrp3 = lcTmpGrp3 + "'" + Convert.ToString(loTemp.Rows[alpha]["STATEMENT_SETTLEMENT_CODE"]);
+                                                    lcTmpGrp3 = lcTmpGrp3 + ":" + Convert.ToString(loTemp.Rows[alpha]["introducer_flag"]);
+                                                    lcTmpGrp3 = lcTmpGrp3 + ":" + Convert.ToString(Convert.ToDouble(loTemp.Rows[alpha]["mtu_amount"])) + "'";
                                                     IsAddSeparator_SA = true;
                                                 }
                                             }
@@ -271,9 +271,9 @@ namespace marginstatement
                             int x = 1;
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcBranchFilter = "'Y'";
-                                lcBranchCodeFilter1 = "'Y'";
-                                lcBranchCodeFilter = "'Y'";
+                                lcBranchFilter = " AND B.BSE_BRANCHCODE IN ('Y'";
+                                lcBranchCodeFilter1 = " AND A.BSE_BRANCHCODE IN ('Y'";
+                                lcBranchCodeFilter = " AND BSE_BRANCHCODE IN ('Y'";
                                 x = 0;
                                 for (; x <= loLdcommon.gaSubbranchho.Length - 1; x++)
                                 {
@@ -284,15 +284,15 @@ namespace marginstatement
                                     {
                                         if (loLdcommon.gaSubbranchho[x + 1].Trim() != string.Empty)
                                         {
-                                            lcBranchFilter = lcBranchFilter + ",";
-                                            lcBranchCodeFilter1 = lcBranchCodeFilter1 + ",";
-                                            lcBranchCodeFilter = lcBranchCodeFilter + ",";
-                                        }
-                                        else
-                                        {
                                             lcBranchFilter = lcBranchFilter + " ";
                                             lcBranchCodeFilter1 = lcBranchCodeFilter1 + " ";
                                             lcBranchCodeFilter = lcBranchCodeFilter + " ";
+                                        }
+                                        else
+                                        {
+                                            lcBranchFilter = lcBranchFilter + ") ";
+                                            lcBranchCodeFilter1 = lcBranchCodeFilter1 + ") ";
+                                            lcBranchCodeFilter = lcBranchCodeFilter + ") ";
                                             break;
                                         }
                                     }
@@ -351,24 +351,24 @@ namespace marginstatement
                             }
                             else
                             {
-                                lcBranchFilter = "(Select  M.BSE_Branchcode ";
+                                lcBranchFilter = " AND B.BSE_BRANCHCODE IN (Select  M.BSE_Branchcode ";
                                 lcBranchFilter = lcBranchFilter + "FROM  ACCOUNT_FIRM_DETAIL F,ACCOUNT_BRANCH_MASTER M, ADMIN_USERCATEGORY_ROLE E WHERE  F.FIRM_NUMBER = M.FIRM_NUMBER And F.FIRM_NUMBER = '" + loLdcommon.gcFirmnumber + "' AND M.BSE_Branchcode = E.BSE_Branchcode AND E.USER_CODE = '" + loLdcommon.gcUserid + "'";
                                 lcBranchFilter = lcBranchFilter + ") ";
 
-                                lcBranchCodeFilter1 = "(Select BSE_Branchcode ";
+                                lcBranchCodeFilter1 = " AND A.BSE_BRANCHCODE IN (Select BSE_Branchcode ";
                                 lcBranchCodeFilter1 = lcBranchCodeFilter1 + "FROM  ACCOUNT_FIRM_DETAIL F,ACCOUNT_BRANCH_MASTER M, ADMIN_USERCATEGORY_ROLE E WHERE  F.FIRM_NUMBER = M.FIRM_NUMBER And F.FIRM_NUMBER = '" + loLdcommon.gcFirmnumber + "' AND M.BSE_Branchcode = E.BSE_Branchcode AND E.USER_CODE = '" + loLdcommon.gcUserid + "'";
                                 lcBranchCodeFilter1 = lcBranchCodeFilter1 + ") ";
 
-                                lcBranchCodeFilter = "(Select  E.BSE_Branchcode ";
+                                lcBranchCodeFilter = " AND BSE_BRANCHCODE IN (Select  E.BSE_Branchcode ";
                                 lcBranchCodeFilter = lcBranchCodeFilter + "FROM  ACCOUNT_FIRM_DETAIL F,ACCOUNT_BRANCH_MASTER M, ADMIN_USERCATEGORY_ROLE E WHERE  F.FIRM_NUMBER = M.FIRM_NUMBER And F.FIRM_NUMBER = '" + loLdcommon.gcFirmnumber + "' AND M.BSE_Branchcode = E.BSE_Branchcode AND E.USER_CODE = '" + loLdcommon.gcUserid + "'";
                                 lcBranchCodeFilter = lcBranchCodeFilter + ") ";
                             }
                         }
                         else
                         {
-                            lcBranchFilter = "'" + loLdcommon.gcBranchcode + "'";
-                            lcBranchCodeFilter1 = "'" + loLdcommon.gcBranchcode + "'";
-                            lcBranchCodeFilter = "'" + loLdcommon.gcBranchcode + "'";
+                            lcBranchFilter = " AND B.BSE_BRANCHCODE IN ('" + loLdcommon.gcBranchcode + "')";
+                            lcBranchCodeFilter1 = " AND A.BSE_BRANCHCODE IN ('" + loLdcommon.gcBranchcode + "')";
+                            lcBranchCodeFilter = " AND BSE_BRANCHCODE IN ('" + loLdcommon.gcBranchcode + "')";
                         }
                     }
                 }
@@ -487,7 +487,7 @@ namespace marginstatement
                         lcGrp1 = lcGrp1 + " from MARGIN_SETTLEMENT_NSE N,TRANSACTION_CLIENT_INFO I,ACCOUNT_CLIENT_DETAIL B,ADMIN_CLIENT_ROLE A ";
                         lcGrp1 = lcGrp1 + " Where A.BSE_branchcode=B.BSE_branchcode(+) AND A.FTS_clientcode=B.FTS_clientcode(+) AND A.FTS_CLIENTCODE=I.FTS_CLIENTCODE ";
                         lcGrp1 = lcGrp1 + " AND B.FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
-                        lcGrp1 = lcGrp1 + " AND (N.STATEMENT_SETTLEMENT_CODE||':'||NVL(N.introducer_flag,'')||':'||NVL(N.mtu_amount,'')) NOT IN (" + lcTmpGrp1 + ")" + lcTmpGrp3 + " AND A.BSE_REGSTATEMENT='Y' " + lcClientNameWhereCondition + lcBranchCodeFilter1;
+                        lcGrp1 = lcGrp1 + " AND (N.STATEMENT_SETTLEMENT_CODE||':'||NVL(N.introducer_flag,'')||':'||NVL(N.mtu_amount,'')) NOT IN (" + lcTmpGrp1 + lcTmpGrp3 + ") AND A.BSE_REGSTATEMENT='Y' " + lcClientNameWhereCondition + lcBranchCodeFilter1;
                         if (tnExcludecommodityclients == 2)
                         {
                             lcGrp1 = lcGrp1 + " AND A.FTS_INSTITUTIONFLAG <> 'C' ";
@@ -510,14 +510,14 @@ namespace marginstatement
                                 lcGrp1 = lcGrp1 + " AND COMMODITY_STARTDATE<=N.Transaction_Date) ";
                             }
                         }
-                        lcGrp1 = lcGrp1 + " UNION SELECT A.FTS_Clientcode, A.FTS_INSTITUTIONFLAG, A.FTS_CLIENTNAME,A.FTS_EMAIL1, B.BSE_branchcode, TO_Char(I.ACTIVE_DATE,'yyyy-mm-dd') MailStatus,I.ACTIVE_FLAG MailStatus1,0 As TotalHoldingValue,N.STATEMENT_SETTLEMENT_CODE As RestrictionCode from MARGIN_SETTLEMENT_NSE N,TRANSACTION_CLIENT_INFO I,ACCOUNT_CLIENT_DETAIL B,ADMIN_CLIENT_ROLE A WHERE B.FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
+                        lcGrp1 = lcGrp1 + " UNION SELECT A.FTS_Clientcode, A.FTS_INSTITUTIONFLAG, A.FTS_CLIENTNAME,A.FTS_EMAIL1, B.BSE_branchcode, TO_Char(I.ACTIVE_DATE,'yyyy-mm-dd') MailStatus,I.ACTIVE_FLAG MailStatus1,0 As TotalHoldingValue,N.STATEMENT_SETTLEMENT_CODE As RestrictionCode from MARGIN_SETTLEMENT_NSE N,TRANSACTION_CLIENT_INFO I,ACCOUNT_CLIENT_DETAIL B,ADMIN_CLIENT_ROLE A WHERE B.FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "' AND ((N.STATEMENT_SETTLEMENT_CODE||':'||NVL(N.introducer_flag,'')||':'||NVL(N.mtu_amount,'')) IN (";
                         lcGrp1 = lcGrp1 + lcTmpGrp2 + ")" + lcTmpGrp4 + lcClientWhereCondition2 + lcBranchFilter + ")";
                         lcGrp1 = lcGrp1 + " AND A.BSE_branchcode=B.BSE_branchcode(+) AND A.FTS_clientcode=B.FTS_clientcode(+) ";
                         lcGrp1 = lcGrp1 + " AND N.STATEMENT_SEGMENT_REFERENCE=B.DEFAULT_SEGMENTID ";
                         lcGrp1 = lcGrp1 + " AND N.bse_branchcode=I.bse_branchcode And N.FTS_ClientCode=I.FTS_ClientCode ";
                         lcGrp1 = lcGrp1 + " AND A.BSE_MFSSSTATEMENT='Y' AND A.FTS_INSTITUTIONFLAG <> 'I' ";
                         lcGrp1 = lcGrp1 + " AND A.FTS_CLIENTCODE IN (SELECT FTS_CLIENTCODE FROM ACCOUNT_CLIENT_DETAIL WHERE FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
-                        lcGrp1 = lcGrp1 + ") ";
+                        lcGrp1 = lcGrp1 + " ";
                         lcGrp1 = lcGrp1 + " AND 1=1 " + tcClientnamefilter;
                         if (tnExcludecommodityclients == 2)
                         {
@@ -534,7 +534,7 @@ namespace marginstatement
                         lcGrp1 = lcGrp1 + " AND B.FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
                         lcGrp1 = lcGrp1 + " AND A.BSE_REGSTATEMENT='Y' ";
                         lcGrp1 = lcGrp1 + " AND 1=1 " + tcClientnamefilter;
-                        lcGrp1 = lcGrp1 + " AND (N.STATEMENT_SETTLEMENT_CODE||':'||NVL(N.introducer_flag,'')||':'||NVL(N.mtu_amount,'')) NOT IN (" + lcTmpGrp1 + ")" + lcTmpGrp3 + " AND A.BSE_REGSTATEMENT='Y' " + lcClientNameWhereCondition + lcBranchCodeFilter1;
+                        lcGrp1 = lcGrp1 + " AND (N.STATEMENT_SETTLEMENT_CODE||':'||NVL(N.introducer_flag,'')||':'||NVL(N.mtu_amount,'')) NOT IN (" + lcTmpGrp1 + lcTmpGrp3 + ") AND A.BSE_REGSTATEMENT='Y' " + lcClientNameWhereCondition + lcBranchCodeFilter1;
                         lcGrp1 = lcGrp1 + " AND N.bse_branchcode=A.BSE_Branchcode And N.FTS_ClientCode=A.FTS_ClientCode ";
                         if (tnExcludecommodityclients == 2)
                         {
@@ -560,7 +560,7 @@ namespace marginstatement
                                 lcGrp1 = lcGrp1 + " AND COMMODITY_STARTDATE<=N.Transaction_Date) ";
                             }
                         }
-                        lcGrp1 = lcGrp1 + " UNION SELECT A.FTS_Clientcode, A.FTS_INSTITUTIONFLAG, A.FTS_CLIENTNAME,A.FTS_EMAIL1, B.BSE_branchcode, TO_Char(I.ACTIVE_DATE,'yyyy-mm-dd') MailStatus,I.ACTIVE_FLAG MailStatus1,0 As TotalHoldingValue,N.STATEMENT_SETTLEMENT_CODE As RestrictionCode from MARGIN_SETTLEMENT_NSE N,TRANSACTION_CLIENT_INFO I,ACCOUNT_CLIENT_DETAIL B,ADMIN_CLIENT_ROLE A WHERE B.FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
+                        lcGrp1 = lcGrp1 + " UNION SELECT A.FTS_Clientcode, A.FTS_INSTITUTIONFLAG, A.FTS_CLIENTNAME,A.FTS_EMAIL1, B.BSE_branchcode, TO_Char(I.ACTIVE_DATE,'yyyy-mm-dd') MailStatus,I.ACTIVE_FLAG MailStatus1,0 As TotalHoldingValue,N.STATEMENT_SETTLEMENT_CODE As RestrictionCode from MARGIN_SETTLEMENT_NSE N,TRANSACTION_CLIENT_INFO I,ACCOUNT_CLIENT_DETAIL B,ADMIN_CLIENT_ROLE A WHERE B.FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "' AND ((N.STATEMENT_SETTLEMENT_CODE||':'||NVL(N.introducer_flag,'')||':'||NVL(N.mtu_amount,'')) IN (";
                         lcGrp1 = lcGrp1 + ")" + tcClientnamefilter;
                         lcGrp1 = lcGrp1 + lcTmpGrp2 + ")" + lcTmpGrp4 + lcClientWhereCondition2 + lcBranchFilter + ")";
                         lcGrp1 = lcGrp1 + " AND A.BSE_branchcode=B.BSE_branchcode(+) AND A.FTS_clientcode=B.FTS_clientcode(+) AND A.FTS_CLIENTNAME IS NOT NULL ";
@@ -568,7 +568,7 @@ namespace marginstatement
                         lcGrp1 = lcGrp1 + " AND N.bse_branchcode=I.bse_branchcode And N.FTS_ClientCode=I.FTS_ClientCode ";
                         lcGrp1 = lcGrp1 + " AND A.BSE_MFSSSTATEMENT='Y' AND A.FTS_INSTITUTIONFLAG <> 'I' ";
                         lcGrp1 = lcGrp1 + " AND A.FTS_CLIENTCODE IN (SELECT FTS_CLIENTCODE FROM ACCOUNT_CLIENT_DETAIL WHERE FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
-                        lcGrp1 = lcGrp1 + ") ";
+                        lcGrp1 = lcGrp1 + " ";
                         lcGrp1 = lcGrp1 + " AND 1=1 " + tcClientnamefilter;
                         lcGrp1 = lcGrp1 + lcClientWhereCondition3 + lcBranchCodeFilter + ")";
                         lcGrp1 = lcGrp1 + " AND N.Transaction_Date = To_Date('" + tdTransactiondate.ToString("yyyy-MM-dd") + "','yyyy-mm-dd') ";
@@ -625,16 +625,20 @@ namespace marginstatement
                             lcSql = AppendAccountTitles(lcSql, new string[] { "'14'", "'25'", "'26'", "'27'", "'28'", "'29'", "'30'", "'31'", "'32'", "'33'", "'34'", "'35'" });
                             break;
                     }
-                    lcSql = lcSql + " ) ) TITLES ) ";
+                    lcSql = lcSql + " ) ACCOUNTTITLES ) TITLES ) ";
                 }
                 if (tnAngleselection == 1)
                 {
-                    lcSql = lcSql + "select statementinformation.* , account_name, account_number, NetDebitorCreditWithCode, ";
-                    lcSql = lcSql + "       The_Balance_Is_Made_Up, The_Balance_Is, TheBalanceIsMadeUpDefinition, ";
-                    lcSql = lcSql + "       DebitorCreditWordCash,DebitorCreditWordFo, ";
-                    lcSql = lcSql + "       NetDebitCreditWord, For_URA_Debit_Balance_Please_Contact, ";
-                    lcSql = lcSql + "       PMS_PR, Customer_Service_Helpline, ";
-                    lcSql = lcSql + "       Our_Contact_Info, HOFirmlvl,owner_half FIRM1, ";
+                    lcSql = lcSql + "select statementinformation.* , ";
+                    if (tnSegment != 0)
+                    {
+                        lcSql = lcSql + "       account_name, account_number, NetDebitorCreditWithCode, ";
+                        lcSql = lcSql + "       The_Balance_Is_Made_Up, The_Balance_Is, TheBalanceIsMadeUpDefinition, ";
+                        lcSql = lcSql + "       DebitorCreditWordCash,DebitorCreditWordFo, ";
+                        lcSql = lcSql + "       NetDebitCreditWord, For_URA_Debit_Balance_Please_Contact, ";
+                        lcSql = lcSql + "       PMS_PR, Customer_Service_Helpline, ";
+                        lcSql = lcSql + "       Our_Contact_Info, HOFirmlvl,owner_half FIRM1, ";
+                    }
                     lcSql = lcSql + "       LANGWISE2_SUB.CLIENT_CODE SubClientCode, LANGWISE2_SUB.BRANCH_CODE SubBranchCode, ";
                     lcSql = lcSql + "       LANGWISE2_SUB.LIST_FLAG SubListFlag, LANGWISE2_SUB.DISPLAY_FLAG SubDisplayFlag ";
                     lcSql = lcSql + "  from ( " + lcGrp1;
@@ -644,8 +648,8 @@ namespace marginstatement
                     }
                     lcSql = lcSql + " (select * from langwise_statement_sub_template where LIST_FLAG=1 and FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
                     lcSql = lcSql + " ) LANGWISE2_SUB where 1=1 ";
-                    lcSql = lcSql + "   and STATEMENTINFORMATION.BSE_BranchCode IN (" + lcBranchCodeFilter + lcSubBranchCodeFilter;
-                    lcSql = lcSql + ") ";
+                    lcSql = lcSql + "   " + lcBranchCodeFilter + lcSubBranchCodeFilter;
+                    lcSql = lcSql + " ";
                     lcSql = lcSql + "   and STATEMENTINFORMATION.FTS_ClientCode = LANGWISE2_SUB.CLIENT_CODE(+) ";
                     lcSql = lcSql + "   and STATEMENTINFORMATION.BSE_BranchCode = LANGWISE2_SUB.BRANCH_CODE(+)  " + tcClientnamefilter;
                     lcSql = lcSql + "   and STATEMENTINFORMATION.FTS_Clientcode is not null ";
@@ -673,19 +677,23 @@ namespace marginstatement
                 }
                 else
                 {
-                    lcSql = lcSql + "select statementinformation.* , account_name, account_number, NetDebitorCreditWithCode, ";
-                    lcSql = lcSql + "       The_Balance_Is_Made_Up, The_Balance_Is, TheBalanceIsMadeUpDefinition, ";
-                    lcSql = lcSql + "       DebitorCreditWordCash,DebitorCreditWordFo, ";
-                    lcSql = lcSql + "       NetDebitCreditWord, For_URA_Debit_Balance_Please_Contact, ";
-                    lcSql = lcSql + "       PMS_PR, Customer_Service_Helpline, ";
-                    lcSql = lcSql + "       Our_Contact_Info, HOFirmlvl,owner_half FIRM1, ";
+                    lcSql = lcSql + "select statementinformation.* , ";
+                    if (tnSegment != 0)
+                    {
+                        lcSql = lcSql + "       account_name, account_number, NetDebitorCreditWithCode, ";
+                        lcSql = lcSql + "       The_Balance_Is_Made_Up, The_Balance_Is, TheBalanceIsMadeUpDefinition, ";
+                        lcSql = lcSql + "       DebitorCreditWordCash,DebitorCreditWordFo, ";
+                        lcSql = lcSql + "       NetDebitCreditWord, For_URA_Debit_Balance_Please_Contact, ";
+                        lcSql = lcSql + "       PMS_PR, Customer_Service_Helpline, ";
+                        lcSql = lcSql + "       Our_Contact_Info, HOFirmlvl,owner_half FIRM1, ";
+                    }
                     lcSql = lcSql + "       LANGWISE2_SUB.CLIENT_CODE SubClientCode, LANGWISE2_SUB.BRANCH_CODE SubBranchCode ";
                     lcSql = lcSql + "  from ( " + lcGrp1;
                     if (tnSegment != 0)
                     {
                         lcSql = lcSql + " STATEMENT1, ";
                     }
-                    lcSql = lcSql + " (select * from langwise_statement_sub_template where LIST_FLAG=1 and FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
+                    lcSql = lcSql + " (select * from langwise_statement_sub_template where LIST_FLAG=1 and FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "' ) LANGWISE2_SUB where 1=1 and STATEMENTINFORMATION.FTS_ClientCode = LANGWISE2_SUB.CLIENT_CODE(+) ";
                     lcSql = lcSql + "   and STATEMENTINFORMATION.BSE_BranchCode = LANGWISE2_SUB.BRANCH_CODE(+)  " + lcBranchCodeFilter + lcSubBranchCodeFilter + tcClientnamefilter;
                     lcSql = lcSql + "   and STATEMENTINFORMATION.FTS_Clientcode is not null ";
                     lcSql = lcSql + "   and STATEMENTINFORMATION.FTS_EMAIL1 is not null ";
@@ -706,7 +714,7 @@ namespace marginstatement
                         lcSql = lcSql + " and STATEMENTINFORMATION.fts_InstitutionFlag <> 'I' ";
                     }
                     lcSql = lcSql + " order by STATEMENTINFORMATION.BSE_BranchCode, ";
-                    lcSql = lcSql + " STATEMENTINFORMATION.FTS_ClientCode, STATEMENTINFORMATION.TransactionDate ";
+                    lcSql = lcSql + " STATEMENTINFORMATION.FTS_ClientCode ";
                 }
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(loResult);

@@ -17,3 +17,7 @@ create or replace function decode(anyelement, anyelement, integer, anyelement, i
 create or replace function to_date(text, text) returns date
     language sql stable as
     'select pg_catalog.to_date($1, case when $1 ~ ''[A-Za-z]'' then regexp_replace($2, ''MM'', ''Mon'', ''i'') else $2 end)';
+
+-- nvl(number, '') gives the number, which || then turns into text
+create or replace function nvl(double precision, text) returns text
+    language sql immutable as 'select coalesce($1::text, $2)';
