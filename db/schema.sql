@@ -154,3 +154,42 @@ create table accnt_titles_dly (
     the_balance_is varchar(60), thebalanceismadeupdefinition varchar(200), debitorcreditwordcash varchar(20),
     debitorcreditwordfo varchar(20), netdebitcreditword varchar(20)
 );
+
+-- J6 fast client list; settlement dates of the market tables are kept as text (dd-Mon-yyyy), which the
+-- settlement filters list after a '-1'
+create schema market;
+create table market.g_client (
+    enteringfirmnumber varchar(10), client varchar(20), clientname varchar(100), branchcode varchar(10), paymentype varchar(10),
+    cashangle varchar(10), commodityclient varchar(1), emailconfirmed varchar(1)
+);
+create table market.g_anglecode (code varchar(10), angletypename varchar(30));
+create table market.g_cashsettlementstatement (
+    enteringfirmnumber varchar(10), client varchar(20), clientname varchar(100), settlementdate varchar(11),
+    cashbalance double precision, netpayable double precision, veryshortmargin double precision, shortmargin double precision,
+    longmargin double precision, veryshortcomprs double precision, shortcomprs double precision, longcomprs double precision,
+    veryshortlienrs double precision, shortlienrs double precision, longlienrs double precision, shortlientot double precision,
+    longlientot double precision
+);
+create table market.g_foclientoutstanding_weekly (
+    enteringfirmnumber varchar(10), client varchar(20), clientname varchar(100), settlementdate varchar(11),
+    pay double precision, paydue double precision, futilres double precision, payfutres double precision
+);
+create table market.g_foineffect (
+    enteringfirmnumber varchar(10), client varchar(20), clientname varchar(100), settlementdate varchar(11),
+    settleddate varchar(11), tradestatus varchar(1), netpayable double precision
+);
+create table market.g_cashsettlementdetails (
+    enteringfirmnumber varchar(10), client varchar(20), clientname varchar(100), settlementdate varchar(11),
+    settlementmodel varchar(10), segment varchar(20), matchregister_yn varchar(1)
+);
+create table market.g_fosettlementdetails (
+    client varchar(20), fobeforesettlementdate varchar(11), fobeforesettlementmodel varchar(10),
+    fowithintheweeksettlementdate varchar(11), fowithintheweeksettlementmodel varchar(10), fosettlementdate varchar(11),
+    fosettlementmodel varchar(10), cashbeforesettlementdate varchar(11), cashbeforesettlementmodel varchar(10)
+);
+create schema commoncode;
+create table commoncode.vbsglobalsubhoclienttable (firm varchar(10), login varchar(30), client varchar(20));
+
+create function Isecmargineconfirmed(varchar) returns integer
+    language sql stable as
+    'select case when exists (select 1 from market.g_client where client = $1 and emailconfirmed = ''Y'') then 1 else 0 end';

@@ -17,6 +17,11 @@ namespace example
             DataTable loClients = new marginregulatorystatement().Marginclientlist(ldToday, ldToday.AddDays(-1), loLdcommon, 1, 1, "", "", 0, 0, 0, 0, new LdAddon.ldclasslibrary(), ldToday, 0);
             Print("J1 client list for margin statements", loClients, loLdcommon);
 
+            DataTable loMarginclient = new DataTable();
+            new marginregulatorystatement().Marginclientlist_fast(ldToday, loLdcommon, 1, "", "", 0, 0, 0, 0, 0, 0, ref loMarginclient,
+                ",'10-Dec-2026'", ",'09-Dec-2026'", ",'10-Dec-2026'", "");
+            Print("J6 fast client list", loMarginclient, loLdcommon);
+
             DataTable loCuspabrvalue = new DataTable();
             new marginregulatorystatement().Marginexcircall_Cuspabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, "", ref loCuspabrvalue);
             Print("J7 excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);

@@ -70,3 +70,15 @@ insert into cerdbf.bnkbal values ('P2001', '09/12/2026', 'C', 125000, 1, 'NE1');
 insert into cerdbf.adhocmargin values ('A1002', '10/12/2026', 'D', 5000);
 insert into cmpdbf.v_fo_vardtls values ('A1001', 'ASHA MEHTA', '10/12/2026', '10/12/2026', 'NIFTY', 'FUT', -25, 240, 'RM');
 insert into cmpdbf.v_eqcashtrade values ('P2001', '10/12/2026', 'ITC', 'EQ', -100, 410, 41050, 'BK');
+
+-- J6 fast client list (settlements of 10-Dec-2026 and the cash before settlement of 09-Dec-2026)
+delete from market.g_client; delete from market.g_anglecode; delete from market.g_cashsettlementstatement; delete from market.g_foclientoutstanding_weekly;
+delete from market.g_foineffect; delete from market.g_cashsettlementdetails; delete from market.g_fosettlementdetails; delete from commoncode.vbsglobalsubhoclienttable;
+insert into market.g_anglecode values ('A1', 'Activeflag');
+insert into market.g_client (enteringfirmnumber, client, clientname, branchcode, cashangle) values
+    ('1', 'A1001', 'ASHA MEHTA', 'MUM', 'A1'), ('1', 'A1002', 'RAVI NAIR', 'MUM', 'A1');
+insert into market.g_cashsettlementstatement values
+    ('1', 'A1001', 'ASHA MEHTA', '10-Dec-2026', -48000, -48000, 1200, 2400, 3600, 100, 200, 300, 0, 0, 0, 0, 0),
+    ('1', 'A1002', 'RAVI NAIR', '09-Dec-2026', 35000, 0, 0, 0, 0, 0, 0, 0, 5000, 0, 0, 5000, 0);
+insert into market.g_foclientoutstanding_weekly values ('1', 'A1001', 'ASHA MEHTA', '10-Dec-2026', 6000, 0, 0, 0);
+insert into market.g_foineffect values ('1', 'A1002', 'RAVI NAIR', '10-Dec-2026', '09-Dec-2026', 'D', 2500);

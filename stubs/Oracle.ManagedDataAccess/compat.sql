@@ -3,7 +3,7 @@
 create or replace function nvl(double precision, integer) returns double precision
     language sql immutable as 'select coalesce($1, $2)';
 
-create or replace function decode(anyelement, anyelement, double precision, double precision) returns double precision
+create or replace function decode(anycompatible, anycompatible, double precision, double precision) returns double precision
     language sql immutable as 'select case when $1 = $2 then $3 else $4 end';
 
 -- decode with seven pairs

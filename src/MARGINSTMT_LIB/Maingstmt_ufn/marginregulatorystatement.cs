@@ -61,24 +61,24 @@ namespace marginstatement
                             // when the string is too long the software fails to perform the right queries, so this is the way
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcqlikeclause = "('-1'";
-                                lcqlikeclause2 = "('-1'";
-                                lcqlikeclause1 = "('-1'";
+                                lcqlikeclause = " and client in ('-1'";
+                                lcqlikeclause2 = " and client in ('-1'";
+                                lcqlikeclause1 = " and client in ('-1'";
                                 i = 0;
                                 
                                 for (i = 0; i <= (loLdcommon.gaSubbranchho.Length - 1); i++)
                                 {
                                     lcqlikeclause = lcqlikeclause + ",'" + loLdcommon.gaSubbranchho[i] + "'";
                                 
-                                 lcqlikeclause2 = lcqlikeclause2 + ",'\\" +loLdcommon.gaSubbranchho[i] + "'";
+                                 lcqlikeclause2 = lcqlikeclause2 + ",'" +loLdcommon.gaSubbranchho[i] + "'";
                                   lcqlikeclause1 = lcqlikeclause1 + ",'" +loLdcommon.gaSubbranchho[i] + "'";
                                     if ((i + 1) <= (loLdcommon.gaSubbranchho.Length - 1))
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
                                         {
-                                            lcqlikeclause = lcqlikeclause + ",";
-                                            lcqlikeclause2 = lcqlikeclause2 + ",";
-                                            lcqlikeclause1 = lcqlikeclause1 + ",";
+                                            lcqlikeclause = lcqlikeclause + " ";
+                                            lcqlikeclause2 = lcqlikeclause2 + " ";
+                                            lcqlikeclause1 = lcqlikeclause1 + " ";
                                         }
                                         else
                                         {
@@ -151,7 +151,7 @@ namespace marginstatement
 
                             else
                             {
-                                lcqlikeclause = "(select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE";
+                                lcqlikeclause = " and client in (select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE";
                                 lcqlikeclause = lcqlikeclause +
                                                 " where firm = '" + loLdcommon.gcFirmnumber + "'" +
                                                 " and login = '" + loLdcommon.gcUserid + "'";
@@ -159,7 +159,7 @@ namespace marginstatement
                                                 ")";
 
                                 lcqlikeclause2 =
-                                    "(select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE";
+                                    " and client in (select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE";
                                 lcqlikeclause2 = lcqlikeclause2 +
                                             " where firm = '" + loLdcommon.gcFirmnumber + "'" +
                                             " and login = '" + loLdcommon.gcUserid + "'";
@@ -167,7 +167,7 @@ namespace marginstatement
                                            ")";
 
                                 lcqlikeclause1 =
-                                    "(select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE";
+                                    " and client in (select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE";
                                 lcqlikeclause1 = lcqlikeclause1 +
                                                 " where firm = '" + loLdcommon.gcFirmnumber + "'" +
                                                 " and login = '" + loLdcommon.gcUserid + "'";
@@ -179,14 +179,14 @@ namespace marginstatement
                         else
                         {
                             lcqlikeclause =
-                                "(select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE where login = '" +
-                                loLdcommon.gcBranchcode + "'";
+                                " and client in (select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE where login = '" +
+                                loLdcommon.gcBranchcode + "')";
                             lcqlikeclause2 =
-                                "(select clientl from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE where login = '" +
-                                loLdcommon.gcBranchcode + "'";
+                                " and client in (select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE where login = '" +
+                                loLdcommon.gcBranchcode + "')";
                             lcqlikeclause1 =
-                                "(select clientl from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE where login = '" +
-                                loLdcommon.gcBranchcode + "'";
+                                " and client in (select client from COMMONCODE.VBSGLOBALSUBHOCLIENTTABLE where login = '" +
+                                loLdcommon.gcBranchcode + "')";
                         }
                     }
                 }
@@ -207,7 +207,7 @@ namespace marginstatement
                     {
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso from market.g_cashsettlementstatement ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_cashsettlementstatement ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and cashbalance <> 0 ";
                         lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
@@ -217,19 +217,18 @@ namespace marginstatement
                         lcinnerquery += " union all ";
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (netpayable), null, 0, sum (netpayable)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso from market.g_foineffect ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foineffect ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
-                        lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale + "0";
+                        lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
                                        tdTransactiondate.ToString("dd-MMM-yyyy") + "' ";
                         lcinnerquery += " group by client,clientname ";
-                        lcinnerquery += " group by client, clientname ";
                     }
                     else
                     {
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso from market.g_cashsettlementstatement  ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_cashsettlementstatement  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and cashbalance <> 0 ";
                         lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
@@ -241,15 +240,14 @@ namespace marginstatement
                         lcinnerquery += " union all ";
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (netpayable), null, 0, sum (netpayable)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso from market.g_foineffect  ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foineffect  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
-                        lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale + "0";
+                        lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
                                        tdTransactiondate.ToString("dd-MMM-yyyy") + "' ";
                         lcinnerquery += " group by client,clientname ";
                         lcinnerquery += " and clientname like '%' ";
                         lcinnerquery += " and clientname is not null ";
-                        lcinnerquery += " group by client, clientname ";
                     }
                 }
                 else if (tnPrintonlyFailures == 1)
@@ -264,7 +262,7 @@ namespace marginstatement
                     {
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso from market.g_cashsettlementstatement ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_cashsettlementstatement ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery = lcinnerquery + " and client like '%' and netpayable < 0 " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
@@ -275,7 +273,7 @@ namespace marginstatement
                     {
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso from market.g_cashsettlementstatement  ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_cashsettlementstatement  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery = lcinnerquery + " and client like '%' and netpayable < 0 " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
@@ -303,9 +301,10 @@ namespace marginstatement
                         lcinnerquery += " decode (SUM (CASE WHEN cashbalance < 0 THEN cashbalance ELSE 0 END), null, 0, SUM (CASE WHEN cashbalance < 0 THEN cashbalance ELSE 0 END)) subhopayableforso, ";
                         lcinnerquery += " decode (SUM (CASE WHEN cashbalance < 0 THEN 0 ELSE cashbalance END), null, 0, SUM (CASE WHEN cashbalance < 0 THEN 0 ELSE cashbalance END)) subhoreceivablefromso, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, decode (sum (veryshortmargin), null, 0, sum(veryshortmargin)) veryshortmargin, decode (sum (shortmargin), null, 0, sum(shortmargin)) shortmargin, decode (sum (longmargin), null, 0, sum(longmargin)) longmargin,";
-                        lcinnerquery += " decode (sum (veryshortcomprs), null, 0,sum(veryshortcomprs)) veryshortcomprs, decode (sum (shortcomprs), null, 0,sum (shortcomprs)) shortcomprs, decode (sum (longcomprs), null, 0,sum(longcomprs)) longcomprs from market.g_cashsettlementstatement ";
+                        lcinnerquery += " decode (sum (veryshortcomprs), null, 0,sum(veryshortcomprs)) veryshortcomprs, decode (sum (shortcomprs), null, 0,sum (shortcomprs)) shortcomprs, decode (sum (longcomprs), null, 0,sum(longcomprs)) longcomprs,";
+                        lcinnerquery += " decode (sum (veryshortlienrs), null, 0,sum(veryshortlienrs)) veryshortlienrs, decode (sum (shortlienrs), null, 0,sum (shortlienrs)) shortlienrs, decode (sum (longlienrs), null, 0,sum(longlienrs)) longlienrs, decode (sum (shortlientot), null, 0,sum(shortlientot)) shortlientot, decode (sum (longlientot), null, 0,sum(longlientot)) longlientot from market.g_cashsettlementstatement ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
-                        lcinnerquery = lcinnerquery + "('-1'" + tcCashsettlementfilter + "0" + tcCashbeforesettlementfilter +
+                        lcinnerquery = lcinnerquery + " and settlementdate in ('-1'" + tcCashsettlementfilter + tcCashbeforesettlementfilter +
                                        " ) and client like '%' " + lcqlikeclausecashsale + lcqlikeclause2;
                         if (tnExcludecommodityclients == 2)
                         {
@@ -315,10 +314,10 @@ namespace marginstatement
                         lcinnerquery += " group by client,clientname ";
                         lcinnerquery += " union all ";
                         lcinnerquery += " select a.client, a.clientname, ";
-                        lcinnerquery += " decode (sum (a.pay), null, 0, sum (a.pay)) payable, decode (sum (a.paydue), null, 0, sum (a.paydue)) receivable, decode (sum (a.futilres), null, 0, sum (a.futilres)) futreceivable, decode (sum (a.payfutres), null, 0, sum (a.payfutres)) futpayable from market.g_foclientoutstanding_weekly a ";
+                        lcinnerquery += " decode (sum (a.pay), null, 0, sum (a.pay)) payable, decode (sum (a.paydue), null, 0, sum (a.paydue)) receivable, decode (sum (a.futilres), null, 0, sum (a.futilres)) futreceivable, decode (sum (a.payfutres), null, 0, sum (a.payfutres)) futpayable, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foclientoutstanding_weekly a where 1 = 1 ";
                         if (tnExcludecommodityclients == 1 || tnExcludecommodityclients == 2)
                         {
-                            lcinnerquery += " where a.client not in ( ";
+                            lcinnerquery += " and a.client not in ( ";
                             lcinnerquery += " select client from market.g_client ";
                             lcinnerquery += " where ";
                             if (tnExcludecommodityclients == 1)
@@ -333,37 +332,35 @@ namespace marginstatement
                         }
 
                         lcinnerquery = lcinnerquery + " and a.enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
-                        lcinnerquery = lcinnerquery + tcFosettlementfilter + "0" + tcFobeforesettlementfilter +
-                                       lcqlikeclausefosale + lcqlikeclause + "0";
+                        lcinnerquery = lcinnerquery + " and a.settlementdate in ('-1'" + tcFosettlementfilter + tcFobeforesettlementfilter + " ) " +
+                                       lcqlikeclausefosale + lcqlikeclause;
                         lcinnerquery += " group by a.client,a.clientname ";
                         lcinnerquery += " union all ";
                         lcinnerquery += " select a.client, a.clientname, ";
-                        lcinnerquery += " decode(rank() over(partition by a.client,a.clientname ORDER BY settleddate desc,tradestatus desc),1, a.netpayable,0 ) netpayable from market.g_foineffect a ";
+                        lcinnerquery += " decode(rank() over(partition by a.client,a.clientname ORDER BY settleddate desc,tradestatus desc),1, a.netpayable,0 ) netpayable, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foineffect a ";
                         lcinnerquery = lcinnerquery + " where a.enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and tradestatus = 'D' ";
-                        lcinnerquery = lcinnerquery + " and a.clientname like '%" + tcClientnamefilter;
+                        lcinnerquery = lcinnerquery + " and a.clientname like '%" + tcClientnamefilter + "%'";
                         if (tnExcludecommodityclients == 2)
                         {
                             lcinnerquery += " and 1 = 0 ";
                         }
 
-                        lcinnerquery = lcinnerquery + lcqlikeclausecashsalebeforesettlement + lcqlikeclause1 + "0";
+                        lcinnerquery = lcinnerquery + lcqlikeclausecashsalebeforesettlement + lcqlikeclause1;
                         lcinnerquery = lcinnerquery + " and a.settlementdate = '" +
                                        tdTransactiondate.ToString("dd-MMM-yyyy") + "' ";
-                        lcinnerquery += " group by a.client,a.clientname ";
-                        lcinnerquery += " group by client, clientname ";
                     }
                     else
                     {
                         lcinnerquery = " select client, clientname, " +
                                        " decode (SUM (CASE WHEN cashbalance < 0 THEN cashbalance ELSE 0 END), null, 0, SUM (CASE WHEN cashbalance < 0 THEN cashbalance ELSE 0 END)) subhopayableforso, " +
                                        " decode (SUM (CASE WHEN cashbalance < 0 THEN 0 ELSE cashbalance END), null, 0, SUM (CASE WHEN cashbalance < 0 THEN 0 ELSE cashbalance END)) subhoreceivablefromso, " +
-                                       " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash " +
+                                       " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot " +
                                        " from market.g_cashsettlementstatement  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and 1 = 1 ";
-                        lcinnerquery = lcinnerquery + " and clientname like '%" + tcClientnamefilter;
-                        lcinnerquery = lcinnerquery + "('-1'" + tcCashsettlementfilter + "0" + tcCashbeforesettlementfilter +
+                        lcinnerquery = lcinnerquery + " and clientname like '%" + tcClientnamefilter + "%'";
+                        lcinnerquery = lcinnerquery + " and settlementdate in ('-1'" + tcCashsettlementfilter + tcCashbeforesettlementfilter +
                                        " ) and client like '%' " + lcqlikeclausecashsale + lcqlikeclause2;
                         lcinnerquery += " group by client,clientname ";
                         if (tnExcludecommodityclients == 2)
@@ -376,10 +373,10 @@ namespace marginstatement
                         lcinnerquery += " decode (SUM (a.pay), null, 0, SUM (a.pay)) payable, ";
                         lcinnerquery += " decode (SUM (a.paydue), null, 0, SUM (a.paydue)) receivable, ";
                         lcinnerquery += " decode (SUM (a.futilres), null, 0, SUM (a.futilres)) futreceivable, ";
-                        lcinnerquery += " decode (SUM (a.payfutres), null, 0, SUM (a.payfutres)) futpayable from market.g_foclientoutstanding_weekly a ";
+                        lcinnerquery += " decode (SUM (a.payfutres), null, 0, SUM (a.payfutres)) futpayable, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foclientoutstanding_weekly a where 1 = 1 ";
                         if (tnExcludecommodityclients == 1 || tnExcludecommodityclients == 2)
                         {
-                            lcinnerquery += " where a.client not in ( ";
+                            lcinnerquery += " and a.client not in ( ";
                             lcinnerquery += " select client from market.g_client ";
                             lcinnerquery += " where ";
                             if (tnExcludecommodityclients == 1)
@@ -394,26 +391,23 @@ namespace marginstatement
                         }
 
                         lcinnerquery = lcinnerquery + " and a.enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
-                        lcinnerquery = lcinnerquery + "0" + tcClientnamefilter;
-                        lcinnerquery = lcinnerquery + tcFosettlementfilter + "0" + tcFobeforesettlementfilter +
-                                       lcqlikeclausefosale + lcqlikeclause + "0";
+                        lcinnerquery = lcinnerquery + " and a.clientname like '%" + tcClientnamefilter + "%'";
+                        lcinnerquery = lcinnerquery + " and a.settlementdate in ('-1'" + tcFosettlementfilter + tcFobeforesettlementfilter + " ) " +
+                                       lcqlikeclausefosale + lcqlikeclause;
                         lcinnerquery += " group by a.client, a.clientname ";
                         lcinnerquery += " union all ";
                         lcinnerquery += " select a.client, a.clientname, ";
-                        lcinnerquery += " decode(rank() over(partition by a.client,a.clientname ORDER BY settleddate desc,tradestatus desc),1, a.netpayable,0 ) netpayable from market.g_foineffect a ";
+                        lcinnerquery += " decode(rank() over(partition by a.client,a.clientname ORDER BY settleddate desc,tradestatus desc),1, a.netpayable,0 ) netpayable, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foineffect a ";
                         lcinnerquery = lcinnerquery + " where a.enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and tradestatus = 'D' ";
-                        lcinnerquery = lcinnerquery + " and a.clientname like '%" + tcClientnamefilter;
-                        lcinnerquery = lcinnerquery + lcqlikeclausecashsalebeforesettlement + lcqlikeclause1 + "0";
+                        lcinnerquery = lcinnerquery + " and a.clientname like '%" + tcClientnamefilter + "%'";
+                        lcinnerquery = lcinnerquery + lcqlikeclausecashsalebeforesettlement + lcqlikeclause1;
                         lcinnerquery = lcinnerquery + " and a.settlementdate = '" +
                                        tdTransactiondate.ToString("dd-MMM-yyyy") + "' ";
-                        lcinnerquery += " group by a.client,a.clientname ";
                         if (tnExcludecommodityclients == 2)
                         {
                             lcinnerquery += " and 1 = 0 ";
                         }
-
-                        lcinnerquery += " group by client,clientname ";
                     }
                 }
 
@@ -491,22 +485,22 @@ namespace marginstatement
                               " sum (shortcomprs) shortcomprs, sum (longcomprs) longcomprs,";
                     strsql += " sum (veryshortlienrs) veryshortlienrs, sum (shortlienrs) shortlienrs, sum (longlienrs) longlienrs," +
                               " sum (shortlientot) shortlientot, sum (longlientot) longlientot, sum (subhopayableforso) subhopayableforso," +
-                              " sum (subhoreceivablefromso) subhoreceivablefromso, ac.cashangle";
+                              " sum (subhoreceivablefromso) subhoreceivablefromso, (select max (cashangle) from market.g_client g where g.client = ac.client) cashangle";
                     strsql = strsql + " from ( " + lcinnerquery;
                     if (tnSegment != 0)
                     {
-                        strsql += " union all select client, clientname, 0 cash from sd ";
+                        strsql += " union all select client, clientname, 0 cash, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from sd ";
                     }
 
                     strsql = strsql + " ) ac where ac.client in ( select client from market.g_client where enteringfirmnumber = '" +
                              loLdcommon.gcFirmnumber + "'";
                     strsql += " and cashangle is not null ";
-                    strsql = strsql + " and client in " + lcqlikeclause1 + lcqlikeclause3;
+                    strsql = strsql + " " + lcqlikeclause1 + lcqlikeclause3;
                     strsql += " ) ";
                     strsql += " and 1 = 1 ";
-                    strsql = strsql + " and clientname like '" + tcClientnamefilter;
-                    strsql += "' ";
-                    strsql += " ) where 1 = 1 ";
+                    strsql = strsql + " and clientname like '%" + tcClientnamefilter;
+                    strsql += "%' group by client, clientname ";
+                    strsql += " ) marginclient where 1 = 1 ";
                     if (tnEconfirmflag == 1)
                     {
                         strsql += " and Isecmargineconfirmed(client) <> 1 ";
@@ -524,7 +518,7 @@ namespace marginstatement
 
                     if (tnSegment != 0)
                     {
-                        strsql += " and segment is not null ";
+                        strsql += " and client in ( select client from sd ) ";
                     }
 
                     strsql += " and cashangle = (select code from market.g_anglecode where angletypename = 'Activeflag')";
@@ -543,14 +537,14 @@ namespace marginstatement
                     strsql = strsql + " from ( " + lcinnerquery;
                     if (tnSegment != 0)
                     {
-                        strsql += " union all select client, clientname, 0 cash from sd ";
+                        strsql += " union all select client, clientname, 0 cash, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from sd ";
                     }
 
                     strsql = strsql + " ) ac where ac.client in ( select client from market.g_client where enteringfirmnumber = '" +
                              loLdcommon.gcFirmnumber + "'";
-                    strsql = strsql + " and clientname like '" + lcqlikeclause1 + lcqlikeclause3 + tcClientnamefilter;
-                    strsql += "' ";
-                    strsql += " ) where 1 = 1 ";
+                    strsql = strsql + " " + lcqlikeclause1 + lcqlikeclause3 + " and clientname like '%" + tcClientnamefilter;
+                    strsql += "%' ) group by client, clientname ";
+                    strsql += " ) marginclient where 1 = 1 ";
                     if (tnEconfirmflag == 1)
                     {
                         strsql += " and Isecmargineconfirmed(client) <> 1 ";
@@ -562,7 +556,7 @@ namespace marginstatement
 
                     if (tnSegment != 0)
                     {
-                        strsql += " and segment is not null ";
+                        strsql += " and client in ( select client from sd ) ";
                     }
 
                     if (tnIgnoreinstituion == 1)
