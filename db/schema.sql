@@ -17,7 +17,8 @@ create table cm_sett_mst (sett_no varchar(20), sett_type varchar(5), auction_par
 create table cm_cmbill_mst (bill_no varchar(20), firm_no integer, bill_dt date, sett_no varchar(20), sett_type varchar(5));
 create table cm_bill_det (
     bill_no varchar(20), branch_cd varchar(10), party_cd varchar(20), scrip_cd varchar(20), inst_type varchar(5),
-    clear_mode varchar(1), balshareval double precision, obligdelv double precision
+    clear_mode varchar(1), balshareval double precision, obligdelv double precision,
+    cusa_flag varchar(1), mtf_flag varchar(1), poa_flag varchar(1), agreement_no varchar(20), product varchar(10)
 );
 create table fo_sett_mst (sett_no varchar(20), sett_type varchar(5), auction_part varchar(5));
 create table fo_cmbill_mst (bill_no varchar(20), firm_no integer, bill_dt date, sett_no varchar(20), sett_type varchar(5));
@@ -193,3 +194,17 @@ create table commoncode.vbsglobalsubhoclienttable (firm varchar(10), login varch
 create function Isecmargineconfirmed(varchar) returns integer
     language sql stable as
     'select case when exists (select 1 from market.g_client where client = $1 and emailconfirmed = ''Y'') then 1 else 0 end';
+
+-- J5 POA breakup (besides the J7 tables): MTF funding, the day's POA pledges and early pay-in
+create table mtf_fund_det (
+    firm_no integer, fund_dt date, branch_cd varchar(10), party_cd varchar(20), bill_no varchar(20), scrip_cd varchar(20),
+    margin_amt double precision, agreement_no varchar(20), sebi_mtf varchar(1)
+);
+create table poa_pledge_temp (
+    firm_no integer, pledge_dt date, branch_cd varchar(10), party_cd varchar(20), scrip_cd varchar(20),
+    pledge_qty double precision, close_rate double precision, haircut double precision, release_flag varchar(1)
+);
+create table poa_epi_temp (
+    branch_cd varchar(10), party_cd varchar(20), scrip_cd varchar(20), epi_qty double precision, close_rate double precision,
+    var_perc double precision
+);

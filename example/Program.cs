@@ -26,6 +26,10 @@ namespace example
             new marginregulatorystatement().Marginexcircall_Cuspabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, "", ref loCuspabrvalue);
             Print("J7 excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);
 
+            DataTable loPoabrvalue = new DataTable();
+            new marginregulatorystatement().Marginexcircall_poabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, 0, 0, 0, "", ref loPoabrvalue, 0);
+            Print("J5 POA breakup", loPoabrvalue, loLdcommon);
+
             string lcFilepath = Path.Combine(Path.GetTempPath(), "margin-statements");
             File.WriteAllText(lcFilepath + @"\2026_12_10_1_0_1_0_MUMSTMTEQUITIES CASH_7001MS1.pdf_1", "");
             loLdcommon.gcBranchid = "HEAD";

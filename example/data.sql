@@ -82,3 +82,12 @@ insert into market.g_cashsettlementstatement values
     ('1', 'A1002', 'RAVI NAIR', '09-Dec-2026', 35000, 0, 0, 0, 0, 0, 0, 0, 5000, 0, 0, 5000, 0);
 insert into market.g_foclientoutstanding_weekly values ('1', 'A1001', 'ASHA MEHTA', '10-Dec-2026', 6000, 0, 0, 0);
 insert into market.g_foineffect values ('1', 'A1002', 'RAVI NAIR', '10-Dec-2026', '09-Dec-2026', 'D', 2500);
+
+-- J5 POA breakup (with the J7 bills above): an MTF line funded under SEBI MTF, a POA line and pledge, an early pay-in
+delete from mtf_fund_det; delete from poa_pledge_temp; delete from poa_epi_temp;
+insert into cm_bill_det values ('CM0001', 'MUM', 'A1002', 'ITC', 'EQ', 'Y', 60000, 15000, 'N', 'Y', 'N', 'MTF/2026/17', null),
+                               ('CM0001', 'PUN', 'P2002', 'HDFC', 'EQ', 'Y', 40000, 4000, 'N', 'N', 'Y', null, 'CNC');
+insert into mtf_fund_det values (1, '10/12/2026', 'MUM', 'A1002', 'CM0001', 'ITC', 30000, 'MTF/2026/17', 'Y');
+insert into poa_pledge_temp values (1, '10/12/2026', 'PUN', 'P2002', 'HDFC', 20, 1650, 25, 'N');
+insert into poa_epi_temp values ('MUM', 'A1001', 'INFY', 10, 1500, 12);
+insert into client_brok_det values (1, 'MUM', 'A1001', 'E', '01/04/2026', '31/03/2027', 0), (1, 'PUN', 'P2002', 'N', '01/04/2026', '31/03/2027', 15);
