@@ -208,3 +208,14 @@ create table poa_epi_temp (
     branch_cd varchar(10), party_cd varchar(20), scrip_cd varchar(20), epi_qty double precision, close_rate double precision,
     var_perc double precision
 );
+create table transaction_branch_commodity (
+    bse_branchcode varchar(10), commodity_onboard_flag varchar(1), commodity_payin_cash_flag varchar(1),
+    commodity_payout_cash_flag varchar(1), commodity_startdate date
+);
+create table account_firm_detail (
+    firm_number varchar(10), firm_address1 varchar(200), firm_phone varchar(30), firm_fax varchar(30), firm_email varchar(100),
+    firm_pan varchar(20), firm_contactperson varchar(60), firm_applicationno varchar(30), firm_date varchar(10), firm_sebiregno varchar(30),
+    firm_euin varchar(30), firm_shortname varchar(30), firm_bankname varchar(60), firm_bankbranch varchar(60),
+    firm_bankaccountnumber varchar(30), firm_bankaccounttype varchar(20), firm_bankmicrnumber varchar(20), firm_bankifsc varchar(20),
+    firm_code varchar(10), firm_logo varchar(200), firm_sro_name varchar(60)
+);

@@ -561,7 +561,6 @@ namespace marginstatement
                             }
                         }
                         lcGrp1 = lcGrp1 + " UNION SELECT A.FTS_Clientcode, A.FTS_INSTITUTIONFLAG, A.FTS_CLIENTNAME,A.FTS_EMAIL1, B.BSE_branchcode, TO_Char(I.ACTIVE_DATE,'yyyy-mm-dd') MailStatus,I.ACTIVE_FLAG MailStatus1,0 As TotalHoldingValue,N.STATEMENT_SETTLEMENT_CODE As RestrictionCode from MARGIN_SETTLEMENT_NSE N,TRANSACTION_CLIENT_INFO I,ACCOUNT_CLIENT_DETAIL B,ADMIN_CLIENT_ROLE A WHERE B.FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "' AND ((N.STATEMENT_SETTLEMENT_CODE||':'||NVL(N.introducer_flag,'')||':'||NVL(N.mtu_amount,'')) IN (";
-                        lcGrp1 = lcGrp1 + ")" + tcClientnamefilter;
                         lcGrp1 = lcGrp1 + lcTmpGrp2 + ")" + lcTmpGrp4 + lcClientWhereCondition2 + lcBranchFilter + ")";
                         lcGrp1 = lcGrp1 + " AND A.BSE_branchcode=B.BSE_branchcode(+) AND A.FTS_clientcode=B.FTS_clientcode(+) AND A.FTS_CLIENTNAME IS NOT NULL ";
                         lcGrp1 = lcGrp1 + " AND N.STATEMENT_SEGMENT_REFERENCE=B.DEFAULT_SEGMENTID ";
@@ -656,11 +655,11 @@ namespace marginstatement
                     lcSql = lcSql + "   and STATEMENTINFORMATION.FTS_EMAIL1 is not null ";
                     if (tnEconfirmflag == 1)
                     {
-                        lcSql = lcSql + "   and STATEMENTINFORMATION.MailStatus = STATEMENTINFORMATION.TransactionDate and STATEMENTINFORMATION.MailStatus1 = '1' ";
+                        lcSql = lcSql + "   and STATEMENTINFORMATION.MailStatus = '" + tdTransactiondate.ToString("yyyy-MM-dd") + "' and STATEMENTINFORMATION.MailStatus1 = '1' ";
                     }
                     else if (tnEconfirmflag == 2)
                     {
-                        lcSql = lcSql + "   and (STATEMENTINFORMATION.MailStatus <> STATEMENTINFORMATION.TransactionDate or STATEMENTINFORMATION.MailStatus1 <> '1') ";
+                        lcSql = lcSql + "   and (STATEMENTINFORMATION.MailStatus <> '" + tdTransactiondate.ToString("yyyy-MM-dd") + "' or STATEMENTINFORMATION.MailStatus1 <> '1') ";
                     }
                     if (tnIgnoreinstitution == 1)
                     {
@@ -699,11 +698,11 @@ namespace marginstatement
                     lcSql = lcSql + "   and STATEMENTINFORMATION.FTS_EMAIL1 is not null ";
                     if (tnEconfirmflag == 1)
                     {
-                        lcSql = lcSql + "   and STATEMENTINFORMATION.MailStatus = STATEMENTINFORMATION.TransactionDate and STATEMENTINFORMATION.MailStatus1 = '1' ";
+                        lcSql = lcSql + "   and STATEMENTINFORMATION.MailStatus = '" + tdTransactiondate.ToString("yyyy-MM-dd") + "' and STATEMENTINFORMATION.MailStatus1 = '1' ";
                     }
                     else if (tnEconfirmflag == 2)
                     {
-                        lcSql = lcSql + "   and (STATEMENTINFORMATION.MailStatus <> STATEMENTINFORMATION.TransactionDate or STATEMENTINFORMATION.MailStatus1 <> '1') ";
+                        lcSql = lcSql + "   and (STATEMENTINFORMATION.MailStatus <> '" + tdTransactiondate.ToString("yyyy-MM-dd") + "' or STATEMENTINFORMATION.MailStatus1 <> '1') ";
                     }
                     if (tnSegment != 0)
                     {
