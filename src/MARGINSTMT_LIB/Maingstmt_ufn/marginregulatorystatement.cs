@@ -234,9 +234,9 @@ namespace marginstatement
                         lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
                                        tdTransactiondate.ToString("dd-MMM-yyyy") + "' ";
-                        lcinnerquery += " group by client,clientname ";
                         lcinnerquery += " and clientname like '%' ";
                         lcinnerquery += " and clientname is not null ";
+                        lcinnerquery += " group by client,clientname ";
                         lcinnerquery += " union all ";
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (netpayable), null, 0, sum (netpayable)) cash, ";
@@ -245,9 +245,9 @@ namespace marginstatement
                         lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
                                        tdTransactiondate.ToString("dd-MMM-yyyy") + "' ";
-                        lcinnerquery += " group by client,clientname ";
                         lcinnerquery += " and clientname like '%' ";
                         lcinnerquery += " and clientname is not null ";
+                        lcinnerquery += " group by client,clientname ";
                     }
                 }
                 else if (tnPrintonlyFailures == 1)
