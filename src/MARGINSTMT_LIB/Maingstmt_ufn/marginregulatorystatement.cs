@@ -50,6 +50,8 @@ namespace marginstatement
                 string lcqlikeclause3 = string.Empty;
                 string lcqlikeclause = string.Empty;
                 string lcqlikeclause2 = string.Empty;
+                // the margin, compression and lien columns a part does not give, so that every part gives what the outer query sums
+                string lcZerocolumns = ", 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot";
 
                 if (loLdcommon.gcBranchid.Substring(0, 1) == "V")
                 {
@@ -207,7 +209,7 @@ namespace marginstatement
                     {
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_cashsettlementstatement ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin" + lcZerocolumns + " from market.g_cashsettlementstatement ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and cashbalance <> 0 ";
                         lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
@@ -217,7 +219,7 @@ namespace marginstatement
                         lcinnerquery += " union all ";
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (netpayable), null, 0, sum (netpayable)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foineffect ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin" + lcZerocolumns + " from market.g_foineffect ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
@@ -228,7 +230,7 @@ namespace marginstatement
                     {
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_cashsettlementstatement  ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin" + lcZerocolumns + " from market.g_cashsettlementstatement  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and cashbalance <> 0 ";
                         lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
@@ -240,7 +242,7 @@ namespace marginstatement
                         lcinnerquery += " union all ";
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (netpayable), null, 0, sum (netpayable)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foineffect  ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin" + lcZerocolumns + " from market.g_foineffect  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery = lcinnerquery + " and client like '%' " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
@@ -262,7 +264,7 @@ namespace marginstatement
                     {
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_cashsettlementstatement ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin" + lcZerocolumns + " from market.g_cashsettlementstatement ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery = lcinnerquery + " and client like '%' and netpayable < 0 " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
@@ -273,7 +275,7 @@ namespace marginstatement
                     {
                         lcinnerquery += " select client, clientname, ";
                         lcinnerquery += " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, ";
-                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_cashsettlementstatement  ";
+                        lcinnerquery += " 0 subhopayableforso, 0 subhoreceivablefromso, 0 veryshortmargin" + lcZerocolumns + " from market.g_cashsettlementstatement  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery = lcinnerquery + " and client like '%' and netpayable < 0 " + lcqlikeclausecashsale;
                         lcinnerquery = lcinnerquery + " and settlementdate = '" +
@@ -314,7 +316,7 @@ namespace marginstatement
                         lcinnerquery += " group by client,clientname ";
                         lcinnerquery += " union all ";
                         lcinnerquery += " select a.client, a.clientname, ";
-                        lcinnerquery += " decode (sum (a.pay), null, 0, sum (a.pay)) payable, decode (sum (a.paydue), null, 0, sum (a.paydue)) receivable, decode (sum (a.futilres), null, 0, sum (a.futilres)) futreceivable, decode (sum (a.payfutres), null, 0, sum (a.payfutres)) futpayable, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foclientoutstanding_weekly a where 1 = 1 ";
+                        lcinnerquery += " decode (sum (a.pay), null, 0, sum (a.pay)) payable, decode (sum (a.paydue), null, 0, sum (a.paydue)) receivable, decode (sum (a.futilres), null, 0, sum (a.futilres)) futreceivable, decode (sum (a.payfutres), null, 0, sum (a.payfutres)) futpayable" + lcZerocolumns + " from market.g_foclientoutstanding_weekly a where 1 = 1 ";
                         if (tnExcludecommodityclients == 1 || tnExcludecommodityclients == 2)
                         {
                             lcinnerquery += " and a.client not in ( ";
@@ -337,7 +339,7 @@ namespace marginstatement
                         lcinnerquery += " group by a.client,a.clientname ";
                         lcinnerquery += " union all ";
                         lcinnerquery += " select a.client, a.clientname, ";
-                        lcinnerquery += " decode(rank() over(partition by a.client,a.clientname ORDER BY settleddate desc,tradestatus desc),1, a.netpayable,0 ) netpayable, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foineffect a ";
+                        lcinnerquery += " decode(rank() over(partition by a.client,a.clientname ORDER BY settleddate desc,tradestatus desc),1, a.netpayable,0 ) netpayable, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin" + lcZerocolumns + " from market.g_foineffect a ";
                         lcinnerquery = lcinnerquery + " where a.enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and tradestatus = 'D' ";
                         lcinnerquery = lcinnerquery + " and a.clientname like '%" + tcClientnamefilter + "%'";
@@ -355,7 +357,7 @@ namespace marginstatement
                         lcinnerquery = " select client, clientname, " +
                                        " decode (SUM (CASE WHEN cashbalance < 0 THEN cashbalance ELSE 0 END), null, 0, SUM (CASE WHEN cashbalance < 0 THEN cashbalance ELSE 0 END)) subhopayableforso, " +
                                        " decode (SUM (CASE WHEN cashbalance < 0 THEN 0 ELSE cashbalance END), null, 0, SUM (CASE WHEN cashbalance < 0 THEN 0 ELSE cashbalance END)) subhoreceivablefromso, " +
-                                       " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot " +
+                                       " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, 0 veryshortmargin" + lcZerocolumns + " " +
                                        " from market.g_cashsettlementstatement  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and 1 = 1 ";
@@ -373,7 +375,7 @@ namespace marginstatement
                         lcinnerquery += " decode (SUM (a.pay), null, 0, SUM (a.pay)) payable, ";
                         lcinnerquery += " decode (SUM (a.paydue), null, 0, SUM (a.paydue)) receivable, ";
                         lcinnerquery += " decode (SUM (a.futilres), null, 0, SUM (a.futilres)) futreceivable, ";
-                        lcinnerquery += " decode (SUM (a.payfutres), null, 0, SUM (a.payfutres)) futpayable, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foclientoutstanding_weekly a where 1 = 1 ";
+                        lcinnerquery += " decode (SUM (a.payfutres), null, 0, SUM (a.payfutres)) futpayable" + lcZerocolumns + " from market.g_foclientoutstanding_weekly a where 1 = 1 ";
                         if (tnExcludecommodityclients == 1 || tnExcludecommodityclients == 2)
                         {
                             lcinnerquery += " and a.client not in ( ";
@@ -397,7 +399,7 @@ namespace marginstatement
                         lcinnerquery += " group by a.client, a.clientname ";
                         lcinnerquery += " union all ";
                         lcinnerquery += " select a.client, a.clientname, ";
-                        lcinnerquery += " decode(rank() over(partition by a.client,a.clientname ORDER BY settleddate desc,tradestatus desc),1, a.netpayable,0 ) netpayable, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from market.g_foineffect a ";
+                        lcinnerquery += " decode(rank() over(partition by a.client,a.clientname ORDER BY settleddate desc,tradestatus desc),1, a.netpayable,0 ) netpayable, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin" + lcZerocolumns + " from market.g_foineffect a ";
                         lcinnerquery = lcinnerquery + " where a.enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and tradestatus = 'D' ";
                         lcinnerquery = lcinnerquery + " and a.clientname like '%" + tcClientnamefilter + "%'";
@@ -489,7 +491,7 @@ namespace marginstatement
                     strsql = strsql + " from ( " + lcinnerquery;
                     if (tnSegment != 0)
                     {
-                        strsql += " union all select client, clientname, 0 cash, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from sd ";
+                        strsql += " union all select client, clientname, 0 cash, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin" + lcZerocolumns + " from sd ";
                     }
 
                     strsql = strsql + " ) ac where ac.client in ( select client from market.g_client where enteringfirmnumber = '" +
@@ -537,7 +539,7 @@ namespace marginstatement
                     strsql = strsql + " from ( " + lcinnerquery;
                     if (tnSegment != 0)
                     {
-                        strsql += " union all select client, clientname, 0 cash, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin, 0 shortmargin, 0 longmargin, 0 veryshortcomprs, 0 shortcomprs, 0 longcomprs, 0 veryshortlienrs, 0 shortlienrs, 0 longlienrs, 0 shortlientot, 0 longlientot from sd ";
+                        strsql += " union all select client, clientname, 0 cash, 0 subhoreceivablefromso, 0 cash, 0 veryshortmargin" + lcZerocolumns + " from sd ";
                     }
 
                     strsql = strsql + " ) ac where ac.client in ( select client from market.g_client where enteringfirmnumber = '" +
