@@ -1,6 +1,7 @@
 // Stand-in for ODP.NET's OracleDataAdapter: hands the statement to PostgreSQL 15 through Npgsql.
 // It drops Oracle's (+) outer join marks, which PostgreSQL lacks: such a join is then an inner join.
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -26,7 +27,8 @@ namespace Oracle.ManagedDataAccess.Client
         {
             int lnRows = loAdapter.Fill(loTable);
             // PostgreSQL's date comes as DateOnly; Oracle's DATE comes as DateTime.
-            foreach (DataColumn loColumn in loTable.Columns.Cast<DataColumn>().Where(c => c.DataType == typeof(DateOnly)).ToList())
+            List<DataColumn> laDates = loTable.Columns.Cast<DataColumn>().Where(c => c.DataType == typeof(DateOnly)).ToList();
+            foreach (DataColumn loColumn in laDates)
             {
                 DataColumn loDatetime = loTable.Columns.Add(loColumn.ColumnName + "_datetime", typeof(DateTime));
                 foreach (DataRow loRow in loTable.Rows)
@@ -37,6 +39,9 @@ namespace Oracle.ManagedDataAccess.Client
                 loTable.Columns.Remove(loColumn);
                 loDatetime.ColumnName = loColumn.ColumnName;
                 loDatetime.SetOrdinal(lnOrdinal);
+            }
+            if (laDates.Count > 0)
+            {
                 loTable.AcceptChanges();
             }
             return lnRows;
