@@ -39,7 +39,7 @@ namespace example
 
             loLdcommon = Login();
             DataTable loLedbal = new DataTable();
-            new marginregulatorystatement().Marginexcircall_ledgerbreakup(ldToday, "", loLdcommon, 0, "", ref loLedbal, 0, ldToday.AddDays(-1), 0, 1);
+            new marginregulatorystatement().Marginexcircall_ledgerbreakup(ldToday, "'A1001~P2001'", loLdcommon, 0, "", ref loLedbal, 0, ldToday.AddDays(-1), 0, 1);
             Print("J3 ledger balance breakup, by product", loLedbal, loLdcommon);
 
             string lcCsvfile;

@@ -70,7 +70,7 @@ namespace marginstatement.Tests
         [Fact]
         public void Client_filter_keeps_the_clients_named()
         {
-            string[] laRows = Breakup(Database.Login(), "'C1'~'C2'", 0, 1);
+            string[] laRows = Breakup(Database.Login(), "'C1~C2'", 0, 1);
 
             // the ad hoc margin parts take no client filter
             Assert.Equal(new string[] { "D C3 400 CLIENT THREE C3  400" }, laRows.Where(r => r.Contains(" C3 ")));

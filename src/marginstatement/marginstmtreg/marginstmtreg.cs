@@ -55,7 +55,7 @@ namespace marginstatement
                 }
                 if (!string.IsNullOrEmpty(tcClientfilter))
                 {
-                    lcClientfilter = " and party_code in (" + tcClientfilter.Replace("~", ",") + ")";
+                    lcClientfilter = " and party_code in (" + tcClientfilter.Replace("~", "','") + ")";
                 }
 
                 lcSql = tcClientlistfilter;
