@@ -219,3 +219,6 @@ create table account_firm_detail (
     firm_bankaccountnumber varchar(30), firm_bankaccounttype varchar(20), firm_bankmicrnumber varchar(20), firm_bankifsc varchar(20),
     firm_code varchar(10), firm_logo varchar(200), firm_sro_name varchar(60)
 );
+-- J1 branches of a sub-HO login with more than 75 sub-branches
+create table account_branch_master (firm_number varchar(10), bse_branchcode varchar(10));
+create table admin_usercategory_role (user_code varchar(30), bse_branchcode varchar(10));

@@ -300,7 +300,7 @@ namespace marginstatement
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
                                     x = 0;
-                                    lcSubBranchCodeFilter = lcSubBranchCodeFilter + "'Y'";
+                                    lcSubBranchCodeFilter = " AND BSE_BRANCHCODE IN ('Y'";
                                     x = 0;
                                     for (; x <= loLdcommon.gaSubbranchcode.Length - 1; x++)
                                     {
@@ -338,11 +338,11 @@ namespace marginstatement
                                         {
                                             if (loLdcommon.gaSubbranchcode[x + 1].Trim() != string.Empty)
                                             {
-                                                lcSubBranchCodeFilter = lcSubBranchCodeFilter + ",";
+                                                lcSubBranchCodeFilter = lcSubBranchCodeFilter + " ";
                                             }
                                             else
                                             {
-                                                lcSubBranchCodeFilter = lcSubBranchCodeFilter + " ";
+                                                lcSubBranchCodeFilter = lcSubBranchCodeFilter + ") ";
                                                 break;
                                             }
                                         }
@@ -355,7 +355,7 @@ namespace marginstatement
                                 lcBranchFilter = lcBranchFilter + "FROM  ACCOUNT_FIRM_DETAIL F,ACCOUNT_BRANCH_MASTER M, ADMIN_USERCATEGORY_ROLE E WHERE  F.FIRM_NUMBER = M.FIRM_NUMBER And F.FIRM_NUMBER = '" + loLdcommon.gcFirmnumber + "' AND M.BSE_Branchcode = E.BSE_Branchcode AND E.USER_CODE = '" + loLdcommon.gcUserid + "'";
                                 lcBranchFilter = lcBranchFilter + ") ";
 
-                                lcBranchCodeFilter1 = " AND A.BSE_BRANCHCODE IN (Select BSE_Branchcode ";
+                                lcBranchCodeFilter1 = " AND A.BSE_BRANCHCODE IN (Select M.BSE_Branchcode ";
                                 lcBranchCodeFilter1 = lcBranchCodeFilter1 + "FROM  ACCOUNT_FIRM_DETAIL F,ACCOUNT_BRANCH_MASTER M, ADMIN_USERCATEGORY_ROLE E WHERE  F.FIRM_NUMBER = M.FIRM_NUMBER And F.FIRM_NUMBER = '" + loLdcommon.gcFirmnumber + "' AND M.BSE_Branchcode = E.BSE_Branchcode AND E.USER_CODE = '" + loLdcommon.gcUserid + "'";
                                 lcBranchCodeFilter1 = lcBranchCodeFilter1 + ") ";
 
@@ -514,7 +514,7 @@ namespace marginstatement
                         lcGrp1 = lcGrp1 + lcTmpGrp2 + ")" + lcTmpGrp4 + lcClientWhereCondition2 + lcBranchFilter + ")";
                         lcGrp1 = lcGrp1 + " AND A.BSE_branchcode=B.BSE_branchcode(+) AND A.FTS_clientcode=B.FTS_clientcode(+) ";
                         lcGrp1 = lcGrp1 + " AND N.STATEMENT_SEGMENT_REFERENCE=B.DEFAULT_SEGMENTID ";
-                        lcGrp1 = lcGrp1 + " AND N.bse_branchcode=I.bse_branchcode And N.FTS_ClientCode=I.FTS_ClientCode ";
+                        lcGrp1 = lcGrp1 + " AND N.bse_branchcode=I.bse_branchcode And N.FTS_ClientCode=I.FTS_ClientCode AND N.bse_branchcode=A.BSE_Branchcode And N.FTS_ClientCode=A.FTS_ClientCode ";
                         lcGrp1 = lcGrp1 + " AND A.BSE_MFSSSTATEMENT='Y' AND A.FTS_INSTITUTIONFLAG <> 'I' ";
                         lcGrp1 = lcGrp1 + " AND A.FTS_CLIENTCODE IN (SELECT FTS_CLIENTCODE FROM ACCOUNT_CLIENT_DETAIL WHERE FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
                         lcGrp1 = lcGrp1 + " ";
@@ -564,7 +564,7 @@ namespace marginstatement
                         lcGrp1 = lcGrp1 + lcTmpGrp2 + ")" + lcTmpGrp4 + lcClientWhereCondition2 + lcBranchFilter + ")";
                         lcGrp1 = lcGrp1 + " AND A.BSE_branchcode=B.BSE_branchcode(+) AND A.FTS_clientcode=B.FTS_clientcode(+) AND A.FTS_CLIENTNAME IS NOT NULL ";
                         lcGrp1 = lcGrp1 + " AND N.STATEMENT_SEGMENT_REFERENCE=B.DEFAULT_SEGMENTID ";
-                        lcGrp1 = lcGrp1 + " AND N.bse_branchcode=I.bse_branchcode And N.FTS_ClientCode=I.FTS_ClientCode ";
+                        lcGrp1 = lcGrp1 + " AND N.bse_branchcode=I.bse_branchcode And N.FTS_ClientCode=I.FTS_ClientCode AND N.bse_branchcode=A.BSE_Branchcode And N.FTS_ClientCode=A.FTS_ClientCode ";
                         lcGrp1 = lcGrp1 + " AND A.BSE_MFSSSTATEMENT='Y' AND A.FTS_INSTITUTIONFLAG <> 'I' ";
                         lcGrp1 = lcGrp1 + " AND A.FTS_CLIENTCODE IN (SELECT FTS_CLIENTCODE FROM ACCOUNT_CLIENT_DETAIL WHERE FIRM_NUMBER='" + loLdcommon.gcFirmnumber + "'";
                         lcGrp1 = lcGrp1 + " ";

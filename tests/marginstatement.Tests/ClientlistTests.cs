@@ -68,14 +68,44 @@ namespace marginstatement.Tests
         }
 
         [Fact]
-        public void Branch_login_lists_the_clients_of_its_branches()
+        public void A_flag_B_client_is_listed_once_with_its_own_code()
+        {
+            // C1 takes MFSS statements too; C4's flag B code S5 is not C1's
+            Database.Run("update admin_client_role set bse_mfssstatement = 'Y' where fts_clientcode = 'C1'");
+            DataTable loTable = new marginregulatorystatement().Marginclientlist(mdToday, mdToday.AddDays(-1), Database.Login(), 1, 1, "", "", 0,
+                0, 0, 0, new LdAddon.ldclasslibrary(), mdToday, 0);
+
+            Assert.Equal("C1:S1 C4:S5 C6:S1 C7:S1", string.Join(" ", loTable.Rows.Cast<DataRow>().Select(r => r["fts_clientcode"] + ":" + r["restrictioncode"])));
+        }
+
+        [Theory]
+        [InlineData(0, new string[0], "C1 C4 C6")]
+        [InlineData(1, new string[] { "H02", "" }, "C4 C6")]
+        public void Branch_login_lists_the_clients_of_its_branches(int tnFamilyfilter, string[] taSubbranchcode, string tcClients)
         {
             Ldcommon.ldclasslibrary loLdcommon = Database.Login();
             loLdcommon.gcBranchid = "H01";
             loLdcommon.gnSubho = 1;
             loLdcommon.gaSubbranchho = new string[] { "H01", "H02", "" };
+            loLdcommon.gnFamilyfilter = tnFamilyfilter;
+            loLdcommon.gaSubbranchcode = taSubbranchcode;
 
-            Assert.Equal("C1 C4 C6", Clients(loLdcommon, 0, 0, "", mdToday));
+            Assert.Equal(tcClients, Clients(loLdcommon, 0, 0, "", mdToday));
+        }
+
+        [Fact]
+        public void A_login_with_more_than_75_branches_lists_the_clients_of_its_role_branches()
+        {
+            Database.Run(@"delete from account_branch_master; delete from admin_usercategory_role; delete from account_firm_detail;
+                insert into account_firm_detail (firm_number) values ('1');
+                insert into account_branch_master values ('1', 'H01'), ('1', 'H02'), ('1', 'H03');
+                insert into admin_usercategory_role values ('margin', 'H02'), ('margin', 'H03'), ('other', 'H01');");
+            Ldcommon.ldclasslibrary loLdcommon = Database.Login();
+            loLdcommon.gcBranchid = "H02";
+            loLdcommon.gnSubho = 1;
+            loLdcommon.gaSubbranchho = Enumerable.Range(1, 80).Select(n => "H" + n.ToString("00")).ToArray();
+
+            Assert.Equal("C4 C6 C7", Clients(loLdcommon, 0, 0, "", mdToday));
         }
 
         [Fact]
