@@ -105,7 +105,8 @@ create table marginreport_humo_rs (
     nscsegment varchar(30), regsegment varchar(30), dealersubbookid varchar(20), dealinginstructionsuserremarks varchar(200),
     panimagefile varchar(100), cdsliimagefile varchar(100), selfdeclarationimage varchar(100), humoreport varchar(100),
     printflag varchar(1), profunadviceonline varchar(1), adviceprint varchar(1), printedstatus varchar(1),
-    phoneordertype varchar(1), dealclosuredate date
+    phoneordertype varchar(1), dealclosuredate date, branchcode varchar(10), famcode varchar(30), subfamcode varchar(30),
+    dealercode varchar(30), curdealercode varchar(30), teamleadercode varchar(30), introducercode varchar(30), relationshipmgrcode varchar(30)
 );
 create table bitstest_hierarchy_pb (
     firmnumber varchar(10), subho varchar(30), loginname varchar(60), ln varchar(60), hierarchylevel integer,

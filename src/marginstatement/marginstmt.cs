@@ -247,7 +247,7 @@ namespace marginstatement
                                     loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
                                     i = 0;
-                                    lcSqlbranch = lcSqlbranch + " and (branchcode in (''";
+                                    lcSqlbranch = lcSqlbranch + " and (branchcode in ('')";
                                     for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
@@ -284,7 +284,7 @@ namespace marginstatement
                                         {
                                             if (loLdcommon.gaSubbranchcode[i + 1].Trim() != "")
                                             {
-                                                lcSqlbranch = lcSqlbranch + ",";
+                                                lcSqlbranch = lcSqlbranch + " ";
 
                                             }
                                             else

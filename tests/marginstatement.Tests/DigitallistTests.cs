@@ -22,7 +22,8 @@ namespace marginstatement.Tests
                     dealinginstructionsuserremarks, transactiondate, slipno, referenceid, regsegment, dealersubbookid, printflag, profunadviceonline, adviceprint, printedstatus)
                     values ('1', 'H01', 'H01', 'H01', 'H01', 'BRANCHHO', 'CLIENT ONE', 'one@example.com', 'INFY', 'cash', '10/12/2026', 'SL1', 'R1', 'EQUITIES CASH', 'NORMAL', 'N', 'N', 'Y', 'Y'),
                            ('1', 'H01', 'H01', 'H01', 'H01', 'BRANCHHO', 'CLIENT ONE', 'one@example.com', 'NIFTY', 'fo', '10/12/2026', 'SL2', 'R2', 'F&O', 'NORMAL', 'N', 'N', 'Y', 'Y'),
-                           ('1', 'H02', 'H02', 'H02', 'H02', 'ALL CLIENTS', 'CLIENT TWO', 'two@example.com', 'TCS', 'cash', '10/12/2026', 'SL3', 'R3', 'EQUITIES CASH', 'NORMAL', 'N', 'N', 'Y', 'Y');");
+                           ('1', 'H02', 'H02', 'H02', 'H02', 'ALL CLIENTS', 'CLIENT TWO', 'two@example.com', 'TCS', 'cash', '10/12/2026', 'SL3', 'R3', 'EQUITIES CASH', 'NORMAL', 'N', 'N', 'Y', 'Y');
+                update marginreport_humo_rs set famcode = case when slipno = 'SL3' then 'F2' else 'F1' end;");
         }
 
         private static Ldcommon.ldclasslibrary Headoffice()
@@ -62,16 +63,19 @@ namespace marginstatement.Tests
         }
 
         [Theory]
-        [InlineData("H01", 0, 0, "SL1 SL2")]
-        [InlineData("H01", 1, 0, "SL1 SL2 SL3")]
-        [InlineData("H01", 1, 1, "SL1 SL3")]
-        public void Branch_and_sub_ho_logins_list_their_own_statements(string tcBranchid, int tnSubho, int tnSegment, string tcSlips)
+        [InlineData("H01", 0, 0, 0, "SL1 SL2")]
+        [InlineData("H01", 1, 0, 0, "SL1 SL2 SL3")]
+        [InlineData("H01", 1, 1, 0, "SL1 SL3")]
+        [InlineData("H01", 1, 0, 1, "SL3")]
+        public void Branch_and_sub_ho_logins_list_their_own_statements(string tcBranchid, int tnSubho, int tnSegment, int tnFamilyfilter, string tcSlips)
         {
             Ldcommon.ldclasslibrary loLdcommon = Database.Login();
             loLdcommon.gcBranchid = tcBranchid;
             loLdcommon.gcBranchcode = tcBranchid;
             loLdcommon.gnSubho = tnSubho;
             loLdcommon.gaSubbranchho = new string[] { "H01", "H02", "" };
+            loLdcommon.gnFamilyfilter = tnFamilyfilter;
+            loLdcommon.gaSubbranchcode = new string[] { "F2", "F3", "" };
             DataTable loTable = Digitallist(loLdcommon, "ORBIT_PROVIDER", mcFilepath, tnSegment);
 
             Assert.Equal(tcSlips, string.Join(" ", loTable.Rows.Cast<DataRow>().Select(r => r["slipno"])));
