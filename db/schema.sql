@@ -162,7 +162,7 @@ create table accnt_titles_dly (
 create schema market;
 create table market.g_client (
     enteringfirmnumber varchar(10), client varchar(20), clientname varchar(100), branchcode varchar(10), paymentype varchar(10),
-    cashangle varchar(10), commodityclient varchar(1), emailconfirmed varchar(1)
+    cashangle varchar(10), commodityclient varchar(1), emailconfirmed varchar(1), master_inst_code varchar(10)
 );
 create table market.g_anglecode (code varchar(10), angletypename varchar(30));
 create table market.g_cashsettlementstatement (

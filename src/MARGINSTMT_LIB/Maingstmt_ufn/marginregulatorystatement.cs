@@ -96,7 +96,7 @@ namespace marginstatement
                                     || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
                                     i = 0;
-                                    lcqlikeclause3 = lcqlikeclause3 + "('-1'";
+                                    lcqlikeclause3 = " and client in ('-1'";
                                     for (i = 0; i <= (loLdcommon.gaSubbranchcode.Length - 1); i++)
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
@@ -139,7 +139,7 @@ namespace marginstatement
                                         {
                                             if (loLdcommon.gaSubbranchcode[i + 1].Trim() != string.Empty)
                                             {
-                                                lcqlikeclause3 = lcqlikeclause3 + ",";
+                                                lcqlikeclause3 = lcqlikeclause3 + " ";
                                             }
                                             else
                                             {
@@ -357,19 +357,21 @@ namespace marginstatement
                         lcinnerquery = " select client, clientname, " +
                                        " decode (SUM (CASE WHEN cashbalance < 0 THEN cashbalance ELSE 0 END), null, 0, SUM (CASE WHEN cashbalance < 0 THEN cashbalance ELSE 0 END)) subhopayableforso, " +
                                        " decode (SUM (CASE WHEN cashbalance < 0 THEN 0 ELSE cashbalance END), null, 0, SUM (CASE WHEN cashbalance < 0 THEN 0 ELSE cashbalance END)) subhoreceivablefromso, " +
-                                       " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, 0 veryshortmargin" + lcZerocolumns + " " +
+                                       " decode (sum (cashbalance), null, 0, sum (cashbalance)) cash, decode (sum (veryshortmargin), null, 0, sum(veryshortmargin)) veryshortmargin, decode (sum (shortmargin), null, 0, sum(shortmargin)) shortmargin, decode (sum (longmargin), null, 0, sum(longmargin)) longmargin," +
+                                       " decode (sum (veryshortcomprs), null, 0,sum(veryshortcomprs)) veryshortcomprs, decode (sum (shortcomprs), null, 0,sum (shortcomprs)) shortcomprs, decode (sum (longcomprs), null, 0,sum(longcomprs)) longcomprs," +
+                                       " decode (sum (veryshortlienrs), null, 0,sum(veryshortlienrs)) veryshortlienrs, decode (sum (shortlienrs), null, 0,sum (shortlienrs)) shortlienrs, decode (sum (longlienrs), null, 0,sum(longlienrs)) longlienrs, decode (sum (shortlientot), null, 0,sum(shortlientot)) shortlientot, decode (sum (longlientot), null, 0,sum(longlientot)) longlientot " +
                                        " from market.g_cashsettlementstatement  ";
                         lcinnerquery = lcinnerquery + " where enteringfirmnumber = '" + loLdcommon.gcFirmnumber + "'";
                         lcinnerquery += " and 1 = 1 ";
                         lcinnerquery = lcinnerquery + " and clientname like '%" + tcClientnamefilter + "%'";
                         lcinnerquery = lcinnerquery + " and settlementdate in ('-1'" + tcCashsettlementfilter + tcCashbeforesettlementfilter +
                                        " ) and client like '%' " + lcqlikeclausecashsale + lcqlikeclause2;
-                        lcinnerquery += " group by client,clientname ";
                         if (tnExcludecommodityclients == 2)
                         {
                             lcinnerquery += " and 1 = 0 ";
                         }
 
+                        lcinnerquery += " group by client,clientname ";
                         lcinnerquery += " union all ";
                         lcinnerquery += " select a.client, a.clientname, ";
                         lcinnerquery += " decode (SUM (a.pay), null, 0, SUM (a.pay)) payable, ";
@@ -514,8 +516,8 @@ namespace marginstatement
 
                     if (tnIgnoreinstituion == 1)
                     {
-                        strsql += " and (master_inst_code is null or master_inst_code <> 'TRDS')";
-                        strsql += " and (branchcode <> 'CASH')";
+                        strsql += " and client in (select client from market.g_client where (master_inst_code is null or master_inst_code <> 'TRDS')";
+                        strsql += " and (branchcode <> 'CASH'))";
                     }
 
                     if (tnSegment != 0)
@@ -563,8 +565,8 @@ namespace marginstatement
 
                     if (tnIgnoreinstituion == 1)
                     {
-                        strsql += " and (master_inst_code is null or master_inst_code <> 'TRDS')";
-                        strsql += " and (branchcode <> 'CASH')";
+                        strsql += " and client in (select client from market.g_client where (master_inst_code is null or master_inst_code <> 'TRDS')";
+                        strsql += " and (branchcode <> 'CASH'))";
                     }
 
                     strsql += " ";
