@@ -45,6 +45,16 @@ namespace marginstatement.Tests
         }
 
         [Fact]
+        public void Collateral_of_a_client_with_CM_and_FO_bills_counts_once()
+        {
+            Database.Run("insert into mrgemployee.collat_reduc_stmt values ('B1C1', '09/12/2026', 450)");
+            DataTable loTable = new DataTable();
+            new marginregulatorystatement().Marginexcircall_Cuspabreakup(mdToday, "", 0, mdToday, mdToday, Database.Login(), "", 0, 0, "", ref loTable);
+
+            Assert.Equal(new object[] { "B1C1", "Normal Market", 450.0, 300.0, 10.0 }, loTable.Rows[0].ItemArray);
+        }
+
+        [Fact]
         public void Breakup_on_a_missing_database_says_so_and_logs_the_statement()
         {
             Ldcommon.ldclasslibrary loLdcommon = Database.Login();

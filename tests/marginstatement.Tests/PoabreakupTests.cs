@@ -79,6 +79,16 @@ namespace marginstatement.Tests
         }
 
         [Fact]
+        public void Two_equal_amounts_of_a_client_in_one_segment_both_count()
+        {
+            // C2's MTF line of 3000 - 1000 is funded with as much under SEBI MTF
+            Database.Run("update mtf_fund_det set margin_amt = 2000");
+            DataTable loTable = Breakup(Database.Login(), 0, 0, 0, 0, 0, "");
+
+            Assert.Equal(new object[] { 4000.0 }, loTable.Rows.Cast<DataRow>().Where(r => (string)r["clientcode"] == "B1C2").Select(r => r["marginincl"]));
+        }
+
+        [Fact]
         public void Poa_breakup_on_a_statement_the_database_rejects_says_so_and_logs_it()
         {
             Ldcommon.ldclasslibrary loLdcommon = Database.Login();

@@ -68,7 +68,7 @@ namespace marginstatement
                 #region margin sql statements
 
                 // Union Table of CM and FO
-                lcStmt += " WITH TEMPTABEL1 AS ( Select E.clientcode, E.marginincl, E.varmargin, D.personalvalfactor FROM (" +
+                lcStmt += " WITH TEMPTABEL1 AS ( Select E.clientcode, sum(E.marginincl) marginincl, sum(E.varmargin) varmargin, D.personalvalfactor FROM (" +
                           " SELECT CM_8.Branch_Cd||CM_8.Party_cd  ClientCode, SUM(CM_8.BalShareVal - CM_8.ObligDelv) MarginIncl, 0 VarMargin";
                 lcStmt = lcStmt + " FROM CM_Sett_Mst SETT_8, CM_Cmbill_Mst A, CM_Bill_Det CM_8 WHERE A.BILL_NO = CM_8.BILL_NO and A.firm_no = " + loLdcommon.gcFirmnumber + " ";
                 lcStmt = lcStmt + " and A.BILL_DT = '" + tdTodaydate.ToString("dd/MM/yyyy") + "' ";
@@ -104,7 +104,7 @@ namespace marginstatement
 
                 #endregion personal valfactor statements division
 
-                lcStmt += " group by E.clientcode, E.marginincl, E.varmargin, D.personalvalfactor ), ";
+                lcStmt += " group by E.clientcode, D.personalvalfactor ), ";
 
                 #region scrip var margin criteria applier
 
