@@ -31,18 +31,22 @@ namespace example
             Print("J5 POA breakup", loPoabrvalue, loLdcommon);
 
             string lcFilepath = Path.Combine(Path.GetTempPath(), "margin-statements");
+            // the library puts a backslash between the folder and the file's name, as Windows has it
+            Directory.CreateDirectory(lcFilepath);
             File.WriteAllText(lcFilepath + @"\2026_12_10_1_0_1_0_MUMSTMTEQUITIES CASH_7001MS1.pdf_1", "");
             loLdcommon.gcBranchid = "HEAD";
             DataTable loDigitallist = new marginregulatorystatement().Marginclientdigitallist(ldToday, ldToday.AddDays(-1), loLdcommon, 0, 1, "", "", 0, "ORBIT_PROVIDER", lcFilepath,
                 0, 0, 0, new LdAddon.ldclasslibrary(), ldToday, 0, 0, 0);
             Print("J2 digital statement list", loDigitallist, loLdcommon);
 
+            loLdcommon.gcConn?.Dispose();
             loLdcommon = Login();
             DataTable loLedbal = new DataTable();
             new marginregulatorystatement().Marginexcircall_ledgerbreakup(ldToday, "'A1001~P2001'", loLdcommon, 0, "", ref loLedbal, 0, ldToday.AddDays(-1), 0, 1);
             Print("J3 ledger balance breakup, by product", loLedbal, loLdcommon);
 
             string lcCsvfile;
+            loLdcommon.gcConn?.Dispose();
             loLdcommon = Login();
             DataTable loPositions = new marginregulatorystatement().Margincsvexport(1, "", ldToday, ldToday, ldToday, ldToday, ldToday, loLdcommon, "", out lcCsvfile, 0, new LdAddon.ldclasslibrary(), 0);
             Print("J4 margin position CSV export", loPositions, loLdcommon);

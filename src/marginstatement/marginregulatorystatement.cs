@@ -290,13 +290,13 @@ namespace marginstatement
                                         }
                                         else
                                         {
-                                            lcBranchFilter = lcBranchFilter + ") ";
-                                            lcBranchCodeFilter1 = lcBranchCodeFilter1 + ") ";
-                                            lcBranchCodeFilter = lcBranchCodeFilter + ") ";
                                             break;
                                         }
                                     }
                                 }
+                                lcBranchFilter = lcBranchFilter + ") ";
+                                lcBranchCodeFilter1 = lcBranchCodeFilter1 + ") ";
+                                lcBranchCodeFilter = lcBranchCodeFilter + ") ";
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
                                     x = 0;
@@ -342,11 +342,11 @@ namespace marginstatement
                                             }
                                             else
                                             {
-                                                lcSubBranchCodeFilter = lcSubBranchCodeFilter + ") ";
                                                 break;
                                             }
                                         }
                                     }
+                                    lcSubBranchCodeFilter = lcSubBranchCodeFilter + ") ";
                                 }
                             }
                             else
@@ -739,7 +739,7 @@ namespace marginstatement
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
-                        s3 = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        s3 = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
                 loLdcommon.gcErrormessage = TranslateLNM.COMM0753 + ex.Message + Environment.NewLine + TranslateLNM.COMM0344 + MethodBase.GetCurrentMethod().Name + TranslateLNM.COMM0342 + s3;

@@ -236,13 +236,13 @@ namespace marginstatement
                                         }
                                         else
                                         {
-                                            lcSqlhoname = lcSqlhoname + ")";
-                                            lcSqlfamilyname = lcSqlfamilyname + ")";
-                                            lcSqlfamilyaddress = lcSqlfamilyaddress + ")";
                                             break;
                                         }
                                     }
                                 }
+                                lcSqlhoname = lcSqlhoname + ")";
+                                lcSqlfamilyname = lcSqlfamilyname + ")";
+                                lcSqlfamilyaddress = lcSqlfamilyaddress + ")";
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 ||
                                     loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
@@ -289,11 +289,11 @@ namespace marginstatement
                                             }
                                             else
                                             {
-                                                lcSqlbranch = lcSqlbranch + ") ";
                                                 break;
                                             }
                                         }
                                     }
+                                    lcSqlbranch = lcSqlbranch + ") ";
 
                                 }
                             }
@@ -332,11 +332,12 @@ namespace marginstatement
                 lcBouncedfilter = "";
                 lcIgnorebitclientscommon = "";
                 lcIgnorebitclients = "";
+                string[] laClients = new string[0];
                 if(tnPrintonlybounced == 1)
                 {
                     if(!string.IsNullOrEmpty(tcClientfilter))
                     {
-                        lcBouncedfilter = " and firmgmailid in( '"+tcClientfilter.Replace(":::@@strbp","")+ "') ";
+                        lcBouncedfilter = " and firmgmailid in( " + Bindlist("'" + tcClientfilter.Replace(":::@@strbp","") + "'", ",", out laClients) + ") ";
                     }
                     lchofilter += " and uploadsource = 'FRAME'";
                     lchofilter += " and firmgmailid is not null ";                        
@@ -360,7 +361,7 @@ namespace marginstatement
                 {
                     if(!string.IsNullOrEmpty(tcClientfilter))
                     {
-                        lcBouncedfilter = " and firmgmailid in( '"+tcClientfilter.Replace(":::@@strbp","")+ "') ";
+                        lcBouncedfilter = " and firmgmailid in( " + Bindlist("'" + tcClientfilter.Replace(":::@@strbp","") + "'", ",", out laClients) + ") ";
                     }
                     lchofilter += " and uploadsource = 'FRAME'";
                     lchofilter += " and firmgmailid is not null ";                        
@@ -374,9 +375,10 @@ namespace marginstatement
                 {
                     if (!string.IsNullOrEmpty(tcClientfilter))
                     {
-                        lcBouncedfilter = " and firmgmailid in( 'strbp::@@" + tcClientfilter.Replace(":::@@strbp::@@strbp", "") + ":::@@strbp') ";
-                        lcIgnorebitclientscommon = " and firmgmailid not in( 'strbp::@@" + tcClientfilter.Replace(":::@@strbp::@@strbp", "") + ":::@@strbp') ";
-                        lcIgnorebitclients = " and firmgmailid not in( 'strbp::@@" + tcClientfilter.Replace(":::@@strbp::@@strbp", "") + ":::@@strbp') ";
+                        string lcClientbinds = Bindlist("'strbp::@@" + tcClientfilter.Replace(":::@@strbp::@@strbp", "") + ":::@@strbp'", ",", out laClients);
+                        lcBouncedfilter = " and firmgmailid in( " + lcClientbinds + ") ";
+                        lcIgnorebitclientscommon = " and firmgmailid not in( " + lcClientbinds + ") ";
+                        lcIgnorebitclients = " and firmgmailid not in( " + lcClientbinds + ") ";
                     }
                     if (string.IsNullOrEmpty(tcClientnamefilter))
                     {
@@ -583,6 +585,7 @@ namespace marginstatement
                 loScript += "order by branchcode, transactiondate, slipno, lnexchange";
 
                 loLdcommon.moDataadapter= new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loScript, loLdcommon.gcConn);
+                Bindvalues(loLdcommon.moDataadapter, laClients);
                 int lnFilled = loLdcommon.moDataadapter.Fill(loDt);
 
                 if (loDt.Rows.Count == 0)
@@ -602,6 +605,7 @@ namespace marginstatement
                 loScript += "PushedToServer,Attachment,Shfilepath,Emailid,Stmtoption,Referenceid,Sendingcategory,Subject,Body,Slipno,Save ";
                 loScript += "FROM finmasterattempts ";
                 loScript += "where 1 = 2";
+                loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter= new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loScript, loLdcommon.gcConn);
                 lnFilled = loLdcommon.moDataadapter.Fill(lddigitallist);
 

@@ -23,6 +23,11 @@ namespace Oracle.ManagedDataAccess.Client
             loAdapter = new NpgsqlDataAdapter(Translate(tcSelectcommand), OracleConnection.Translate(tcConnectionstring));
         }
 
+        public OracleCommand SelectCommand
+        {
+            get { return new OracleCommand(loAdapter.SelectCommand); }
+        }
+
         public int Fill(DataTable loTable)
         {
             int lnRows = loAdapter.Fill(loTable);

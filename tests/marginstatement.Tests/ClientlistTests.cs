@@ -79,14 +79,15 @@ namespace marginstatement.Tests
         }
 
         [Theory]
-        [InlineData(0, new string[0], "C1 C4 C6")]
-        [InlineData(1, new string[] { "H02", "" }, "C4 C6")]
-        public void Branch_login_lists_the_clients_of_its_branches(int tnFamilyfilter, string[] taSubbranchcode, string tcClients)
+        [InlineData(0, new string[] { "H01", "H02", "" }, new string[0], "C1 C4 C6")]
+        [InlineData(1, new string[] { "H01", "H02", "" }, new string[] { "H02", "" }, "C4 C6")]
+        [InlineData(1, new string[] { "H01", "H02" }, new string[] { "H02" }, "C4 C6")]
+        public void Branch_login_lists_the_clients_of_its_branches(int tnFamilyfilter, string[] taSubbranchho, string[] taSubbranchcode, string tcClients)
         {
             Ldcommon.ldclasslibrary loLdcommon = Database.Login();
             loLdcommon.gcBranchid = "H01";
             loLdcommon.gnSubho = 1;
-            loLdcommon.gaSubbranchho = new string[] { "H01", "H02", "" };
+            loLdcommon.gaSubbranchho = taSubbranchho;
             loLdcommon.gnFamilyfilter = tnFamilyfilter;
             loLdcommon.gaSubbranchcode = taSubbranchcode;
 

@@ -20,7 +20,7 @@ namespace marginstatement.Tests
                     trm_expusr_buy_qty, avg_usr_buy_rate, usr_buy_val, trm_expusr_sell_qty, avg_usr_sell_rate)
                     values (1, '10/12/2026', 'US', 'RELI', 'RELIANCE', '24/12/2026', 1500, 100, 2500, 250000, 0, 0),
                            (1, '10/12/2026', 'US', 'RELI', 'RELIANCE', '28/01/2027', -200, 0, 0, 0, 50, 2520),
-                           (1, '10/12/2026', 'US', 'INFY', 'INFOSYS', '24/12/2026', 300, 40, 1800, 72000, 40, 1810),
+                           (1, '10/12/2026', 'US', 'INFY', 'INFOSYS, ""INFY""', '24/12/2026', 300, 40, 1800, 72000, 40, 1810),
                            (1, '10/12/2026', 'NS', 'TCS', 'TATA CONSULTANCY', '24/12/2026', 100, 10, 4000, 40000, 0, 0);");
         }
 
@@ -35,7 +35,7 @@ namespace marginstatement.Tests
 
                 Assert.Equal(3, loTable.Rows.Count);
                 Assert.StartsWith((lcFilepath == "" ? Path.GetTempPath() : lcFolder) + @"\margin_", lcCsvfile);
-                Assert.Equal(new string[] { "RELI,RELIANCE,24-Dec-2026,1500,100,2500,250000,0,0,", "RELI,RELIANCE,28-Jan-2027,-200,0,0,0,50,2520,", "INFY,INFOSYS,24-Dec-2026,300,40,1800,72000,40,1810," },
+                Assert.Equal(new string[] { "RELI,RELIANCE,24-Dec-2026,1500,100,2500,250000,0,0,", "RELI,RELIANCE,28-Jan-2027,-200,0,0,0,50,2520,", "INFY,\"INFOSYS, \"\"INFY\"\"\",24-Dec-2026,300,40,1800,72000,40,1810," },
                     File.ReadAllLines(lcCsvfile));
             }
             Assert.True(Directory.Exists(lcFolder));

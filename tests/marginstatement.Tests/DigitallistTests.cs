@@ -14,7 +14,7 @@ namespace marginstatement.Tests
         public DigitallistTests()
         {
             Database.Run(@"
-                delete from settlement_master; delete from bitstest_hierarchy_pb; delete from marginreport_humo_rs; delete from clientcontacts; delete from branchho;
+                delete from settlement_master; delete from bitstest_hierarchy_pb; delete from marginreport_humo_rs; delete from clientcontacts; delete from branchho; delete from clienthead;
                 insert into settlement_master values ('1', '10/12/2026', 'S1', 'A', 0, 'BRANCHHO', 'H01', 1), ('1', '10/12/2026', 'S2', 'A', 0, 'ALL CLIENTS', 'H02', 2),
                                                      ('1', '09/12/2026', 'S1', 'A', 0, 'BRANCHHO', 'H01', 1);
                 insert into bitstest_hierarchy_pb values ('1', 'H01', 'BRANCHHO', null, 1, 'FRAME', null), ('1', 'H02', 'ALL CLIENTS', null, 2, 'FRAME', null);
@@ -63,22 +63,36 @@ namespace marginstatement.Tests
         }
 
         [Theory]
-        [InlineData("H01", 0, 0, 0, "SL1 SL2")]
-        [InlineData("H01", 1, 0, 0, "SL1 SL2 SL3")]
-        [InlineData("H01", 1, 1, 0, "SL1 SL3")]
-        [InlineData("H01", 1, 0, 1, "SL3")]
-        public void Branch_and_sub_ho_logins_list_their_own_statements(string tcBranchid, int tnSubho, int tnSegment, int tnFamilyfilter, string tcSlips)
+        [InlineData("H01", 0, 0, 0, "", "SL1 SL2")]
+        [InlineData("H01", 1, 0, 0, "", "SL1 SL2 SL3")]
+        [InlineData("H01", 1, 1, 0, "", "SL1 SL3")]
+        [InlineData("H01", 1, 0, 1, "", "SL3")]
+        [InlineData("H01", 1, 0, 1, null, "SL3")]
+        public void Branch_and_sub_ho_logins_list_their_own_statements(string tcBranchid, int tnSubho, int tnSegment, int tnFamilyfilter, string tcLastentry, string tcSlips)
         {
             Ldcommon.ldclasslibrary loLdcommon = Database.Login();
             loLdcommon.gcBranchid = tcBranchid;
             loLdcommon.gcBranchcode = tcBranchid;
             loLdcommon.gnSubho = tnSubho;
-            loLdcommon.gaSubbranchho = new string[] { "H01", "H02", "" };
+            // the callers end the arrays in a blank entry, or fill them to the end (null)
+            loLdcommon.gaSubbranchho = new string[] { "H01", "H02", tcLastentry }.Where(c => c != null).ToArray();
             loLdcommon.gnFamilyfilter = tnFamilyfilter;
-            loLdcommon.gaSubbranchcode = new string[] { "F2", "F3", "" };
+            loLdcommon.gaSubbranchcode = new string[] { "F2", "F3", tcLastentry }.Where(c => c != null).ToArray();
             DataTable loTable = Digitallist(loLdcommon, "ORBIT_PROVIDER", mcFilepath, tnSegment);
 
             Assert.Equal(tcSlips, string.Join(" ", loTable.Rows.Cast<DataRow>().Select(r => r["slipno"])));
+        }
+
+        [Fact]
+        public void Bounced_only_lists_the_statements_of_the_mail_id_asked_for()
+        {
+            Database.Run(@"update marginreport_humo_rs set uploadsource = 'FRAME', firmgmailid = case when slipno = 'SL3' then 'two@example.com' else 'o''neil@example.com' end;
+                update bitstest_hierarchy_pb set ln = loginname;
+                insert into clienthead select firmnumber, slipno, loginname, transactiondate, 'N', 'Y' from marginreport_humo_rs;");
+            DataTable loTable = new marginregulatorystatement().Marginclientdigitallist(mdToday, mdToday.AddDays(-1), Headoffice(), 0, 1, "o'neil@example.com", "", 0, "ORBIT_PROVIDER", mcFilepath,
+                1, 0, 0, new LdAddon.ldclasslibrary(), mdToday, 0, 0, 0);
+
+            Assert.Equal("SL1 SL2", string.Join(" ", loTable.Rows.Cast<DataRow>().Select(r => r["slipno"])));
         }
 
         [Fact]

@@ -68,9 +68,19 @@ namespace marginstatement.Tests
         }
 
         [Fact]
-        public void Client_filter_keeps_the_clients_named()
+        public void A_sale_outside_the_fund_obligations_adds_nothing_to_the_sell_side()
         {
-            string[] laRows = Breakup(Database.Login(), "'C1~C2'", 0, 1);
+            Database.Run("update cmpdbf.ac_rpt set particulars = 'SALE' where cltcode = 'C2' and vtyp = 18");
+
+            Assert.Contains("S C2 0 CLIENT TWO C2 TCS 0", Breakup(Database.Login(), "", 0, 1));
+        }
+
+        [Theory]
+        [InlineData("'C1~C2'")]
+        [InlineData("'C1~C2~O'NEIL'")]
+        public void Client_filter_keeps_the_clients_named(string tcClientfilter)
+        {
+            string[] laRows = Breakup(Database.Login(), tcClientfilter, 0, 1);
 
             // the ad hoc margin parts take no client filter
             Assert.Equal(new string[] { "D C3 400 CLIENT THREE C3  400" }, laRows.Where(r => r.Contains(" C3 ")));

@@ -79,6 +79,16 @@ namespace marginstatement.Tests
         }
 
         [Fact]
+        public void A_client_filter_with_a_quote_keeps_the_clients_named()
+        {
+            Ldcommon.ldclasslibrary loLdcommon = Database.Login();
+            DataTable loTable = Breakup(loLdcommon, 0, 0, 0, 0, 0, "'B1C1'seprator'B1C'9'");
+
+            Assert.Equal("", loLdcommon.gcErrormessage);
+            Assert.Equal(new string[] { "B1C1" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["clientcode"]).Distinct());
+        }
+
+        [Fact]
         public void Two_equal_amounts_of_a_client_in_one_segment_both_count()
         {
             // C2's MTF line of 3000 - 1000 is funded with as much under SEBI MTF

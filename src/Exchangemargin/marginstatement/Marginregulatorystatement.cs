@@ -150,6 +150,7 @@ namespace marginstatement
                 lcSqlstring += @" where market_id=" + loLdcommon.gcFirmnumber + " ";
                 lcSqlstring += @" AND BUSINESS_DATE=TO_DATE('" + tdBusinessdate.ToString("dd-MMM-yyyy") + @"','dd-Mon-yy') ";
                 lcSqlstring += @" AND APP='US'   ";
+                loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(ldDataset);
 
@@ -179,7 +180,13 @@ namespace marginstatement
 
                 for (int Counter = 0; Counter <= ldDataset.Rows.Count - 1; Counter++)
                 {
-                    loStreamwriter.WriteLine(Convert.ToString(ldDataset.Rows[Counter]["COMPANY_CODE"]) + "," + Convert.ToString(ldDataset.Rows[Counter]["COMPANY_NAME"]) + "," + Convert.ToDateTime(ldDataset.Rows[Counter]["EXPIRYDATE"]).ToString("dd-MMM-yyyy") + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["MTMMARGIN"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["TRM_EXPUSR_BUY_QTY"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["AVG_USR_BUY_RATE"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["USR_BUY_VAL"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["TRM_EXPUSR_SELL_QTY"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["AVG_USR_SELL_RATE"])) + ",");
+                    // a name with a comma or a quote goes in quotes, its quotes doubled, so that it stays one field
+                    string lcCompanyname = Convert.ToString(ldDataset.Rows[Counter]["COMPANY_NAME"]);
+                    if (lcCompanyname.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
+                    {
+                        lcCompanyname = "\"" + lcCompanyname.Replace("\"", "\"\"") + "\"";
+                    }
+                    loStreamwriter.WriteLine(Convert.ToString(ldDataset.Rows[Counter]["COMPANY_CODE"]) + "," + lcCompanyname + "," + Convert.ToDateTime(ldDataset.Rows[Counter]["EXPIRYDATE"]).ToString("dd-MMM-yyyy") + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["MTMMARGIN"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["TRM_EXPUSR_BUY_QTY"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["AVG_USR_BUY_RATE"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["USR_BUY_VAL"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["TRM_EXPUSR_SELL_QTY"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["AVG_USR_SELL_RATE"])) + ",");
                 }
                 if (loStreamwriter != null)
                 {
@@ -210,7 +217,7 @@ namespace marginstatement
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "ldclasslibrary.cs:line ").Index > 0)
                     {
-                        lcErrorstring = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("loLdcommon.cs:line ", 0) + 6));
+                        lcErrorstring = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("ldclasslibrary.cs:line ", 0) + 23));
                     }
                 }
                 loLdcommon.gcErrormessage = "Problem in Margin Regulatory Statement! " + ex.Message + System.Environment.NewLine + " in function " + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + lcErrorstring;

@@ -31,6 +31,7 @@ namespace marginstatement
                     )
                 {
                     loLdcommon.gcErrormessage = "Marginclientlist()-Database is not connected !";
+                    return;
                 }
 
                 if (System.Environment.Is64BitOperatingSystem && !System.Environment.Is64BitProcess
@@ -43,6 +44,7 @@ namespace marginstatement
                     {
                         loLdcommon.gcConn.Close();
                     }
+                    return;
                 }
 
                 string lcinnerquery = string.Empty;
@@ -84,13 +86,13 @@ namespace marginstatement
                                         }
                                         else
                                         {
-                                            lcqlikeclause = lcqlikeclause + ")";
-                                            lcqlikeclause2 = lcqlikeclause2 + ")";
-                                            lcqlikeclause1 = lcqlikeclause1 + ")";
                                             break;
                                         }
                                     }
                                 }
+                                lcqlikeclause = lcqlikeclause + ")";
+                                lcqlikeclause2 = lcqlikeclause2 + ")";
+                                lcqlikeclause1 = lcqlikeclause1 + ")";
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1
                                     || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
@@ -143,11 +145,11 @@ namespace marginstatement
                                             }
                                             else
                                             {
-                                                lcqlikeclause3 = lcqlikeclause3 + ")";
                                                 break;
                                             }
                                         }
                                     }
+                                    lcqlikeclause3 = lcqlikeclause3 + ")";
                                 }
                             }
 

@@ -28,6 +28,7 @@ namespace marginstatement
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
                     loLdcommon.gcErrormessage = loLdcommon.gfGetmessage(1);
+                    return;
                 }
 
                 if (System.Environment.Is64BitOperatingSystem && !System.Environment.Is64BitProcess)
@@ -37,10 +38,12 @@ namespace marginstatement
                     {
                         loLdcommon.gcConn.Close();
                     }
+                    return;
                 }
 
                 string lcBenafilter = "";
                 string lcClientfilter = "";
+                string[] laClients = new string[0];
 
                 if (tnClearbalance == 1)
                 {
@@ -55,7 +58,7 @@ namespace marginstatement
                 }
                 if (!string.IsNullOrEmpty(tcClientfilter))
                 {
-                    lcClientfilter = " and party_code in (" + tcClientfilter.Replace("~", "','") + ")";
+                    lcClientfilter = " and party_code in (" + Bindlist(tcClientfilter.Replace("~", "','"), ",", out laClients) + ")";
                 }
 
                 lcSql = tcClientlistfilter;
@@ -130,7 +133,7 @@ namespace marginstatement
                     lcSql += " when vtyp=18 and vamt>0  and drcr='S'	and particulars not in('CR FUND OBLIGATION','DR FUND OBLIGATION','OB') THEN vamt end ) as buyamt";
                     lcSql += ", substr(acname,1,50) as acname, cltcode ,cltcode as party_code ";
                     lcSql += ", scrip_cd, series,to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy') as valuedate ";
-                    lcSql += ",sum(case when vtyp=18 and vamt>0 and drcr='B'	and particulars not in('CR FUND OBLIGATION','DR FUND OBLIGATION','OB') THEN 0 else vamt end ) as drvamt";
+                    lcSql += ",sum(case when vtyp=18 and vamt>0 and drcr='S'	and particulars not in('CR FUND OBLIGATION','DR FUND OBLIGATION','OB') THEN 0 else vamt end ) as drvamt";
                     lcSql += " from " + loLdcommon.gcCmpdbf + ".ac_rpt where 1=1 ";
                     lcSql += " and trunc(entrydt) = to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy') group by drcr, cltcode ,entrydt, cltcode,substr(acname,1,50) ,cltcode,scrip_cd, series  having sum(vamt)>0 ";
                     lcSql = lcSql + " and cltcode not in (select cltcode from " + loLdcommon.gcCmpdbf + ".AC_RPT where trunc(ENTRYDT)<to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "', 'dd/mm/yyyy')  " + lcBenafilter + " AND VTYP IN(18,19,20))" + lcClientfilter.Replace("party_code", "cltcode");
@@ -217,6 +220,7 @@ namespace marginstatement
                 }
                 using (loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, "Data Source=" + loLdcommon.gcSqlsource + ";User Id=" + loLdcommon.gcUserid + ";Password=" + loLdcommon.gcPassword))
                 {
+                    Bindvalues(loLdcommon.moDataadapter, laClients);
                     int liCnt = loLdcommon.moDataadapter.Fill(tblLedbal);
                 }
 
@@ -240,7 +244,7 @@ namespace marginstatement
                 {
                     if (Regex.Match(excep.StackTrace, @"line \d+").Index > 0)
                     {
-                        lcLineno = Convert.ToString(excep.StackTrace.Substring(excep.StackTrace.IndexOf(@"line ", 0) + 6));
+                        lcLineno = Convert.ToString(excep.StackTrace.Substring(excep.StackTrace.IndexOf(@"line ", 0) + 5));
                     }
                 }
 

@@ -2,6 +2,7 @@ using BLL;
 using Ldcommon;
 using System;
 using System.Data;
+using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Oracle.ManagedDataAccess.Client;
@@ -20,6 +21,24 @@ namespace marginstatement
             return tcSql;
         }
 
+        // the caller's list of quoted literals ('C1','C2') as bind placeholders (:client0 ... :clientN, joined by tcSeparator),
+        // its values in taValues, so that they are bound and not pasted into the statement
+        private static string Bindlist(string tcLiterals, string tcSeparator, out string[] taValues)
+        {
+            taValues = Regex.Split(tcLiterals.Trim().Trim('\''), @"'\s*,\s*'").Select(lcValue => lcValue.Replace("''", "'")).ToArray();
+            return string.Join(tcSeparator, taValues.Select((lcValue, lnIndex) => ":client" + lnIndex));
+        }
+
+        // binds the values of Bindlist by name, as a placeholder may stand more than once in the statement
+        private static void Bindvalues(OracleDataAdapter loAdapter, string[] taValues)
+        {
+            loAdapter.SelectCommand.BindByName = true;
+            for (int lnIndex = 0; lnIndex <= taValues.Length - 1; lnIndex++)
+            {
+                loAdapter.SelectCommand.Parameters.Add("client" + lnIndex, taValues[lnIndex]);
+            }
+        }
+
         public void Marginexcircall_poabreakup(DateTime tdTodaydate,string tcClientfilter,int tnScripvarmargin,DateTime tdMarketdate,DateTime tdVardate,Ldcommon.ldclasslibrary loLdcommon,string tcClientnamefilter,int tnIgnorecusaaccount,int tnIncludelasclientstock,int tnPersonalvalfactor,int tnUseagreementnumber,int tnIgnoreSebimtf,string tcClientListfilter,ref System.Data.DataTable tblPoabrvalue,int tnProductbreakup)
         {
             string lcSqlstrcode = null;
@@ -28,7 +47,7 @@ namespace marginstatement
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
                     loLdcommon.gcErrormessage = "Unable to connect database.";
-
+                    return;
                 }
                 if (Environment.Is64BitOperatingSystem == true)
                 {
@@ -39,6 +58,7 @@ namespace marginstatement
                         {
                             loLdcommon.gcConn.Close();
                         }
+                        return;
                     }
                 }
 
@@ -50,13 +70,15 @@ namespace marginstatement
                 string lcClientfilteresp = string.Empty;
                 string lcClientfiltercol = string.Empty;
                 string lcClientfiltermtf = string.Empty;
+                string[] laClients = new string[0];
 
                 if (!string.IsNullOrEmpty(tcClientfilter))
                 {
-                    lcClientfilter = StringTable.Get(53712) + tcClientfilter.Replace("seprator", StringTable.Get(53765)) + ")";
-                    lcClientfilteresp = StringTable.Get(53816) + tcClientfilter.Replace("seprator", StringTable.Get(53887)) + ")";
-                    lcClientfiltercol = StringTable.Get(53956) + tcClientfilter.Replace("seprator", StringTable.Get(54027)) + ")";
-                    lcClientfiltermtf = StringTable.Get(54096) + tcClientfilter.Replace("seprator", StringTable.Get(54181)) + ")";
+                    string lcClientbinds = Bindlist(tcClientfilter.Replace("seprator", ","), "seprator", out laClients);
+                    lcClientfilter = StringTable.Get(53712) + lcClientbinds.Replace("seprator", StringTable.Get(53765)) + ")";
+                    lcClientfilteresp = StringTable.Get(53816) + lcClientbinds.Replace("seprator", StringTable.Get(53887)) + ")";
+                    lcClientfiltercol = StringTable.Get(53956) + lcClientbinds.Replace("seprator", StringTable.Get(54027)) + ")";
+                    lcClientfiltermtf = StringTable.Get(54096) + lcClientbinds.Replace("seprator", StringTable.Get(54181)) + ")";
                 }
 
                 string lcDateformat = StringTable.Get(450);
@@ -218,6 +240,7 @@ namespace marginstatement
                 using(OracleDataAdapter loDataadapterpara = loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstrcode,  "Data Source=" + loLdcommon.gcSqlsource + ";" + "User Id=" + loLdcommon.gcUserid + ";" + "Password=" + loLdcommon.gcPassword + StringTable.Get(145546)))
                 {
                     {
+                        Bindvalues(loLdcommon.moDataadapter, laClients);
                         int loerw = loLdcommon.moDataadapter.Fill(tblPoabrvalue);
                     }
                 }
@@ -237,11 +260,11 @@ namespace marginstatement
             {
 
                 string lccode = string.Empty;
-                if (Regex.IsMatch(lex.StackTrace, "line([0-9]+){1}"))
+                if (Regex.IsMatch(lex.StackTrace, "line ([0-9]+){1}"))
                 {
-                    if (Regex.Match(lex.StackTrace, "line([0-9]+){1}").Index > 0)
+                    if (Regex.Match(lex.StackTrace, "line ([0-9]+){1}").Index > 0)
                     {
-                        lccode = Convert.ToString(lex.StackTrace.Substring(lex.StackTrace.IndexOf("line", 0) + 6));
+                        lccode = Convert.ToString(lex.StackTrace.Substring(lex.StackTrace.IndexOf("line", 0) + 5));
                     }
                 }
 

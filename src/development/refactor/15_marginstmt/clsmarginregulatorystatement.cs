@@ -33,6 +33,7 @@ namespace marginstatement
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
                     loLdcommon.gcErrormessage = "Connectivity Failed, Please check your Network / Server Connection.";
+                    return;
                 }
                 if (Environment.Is64BitOperatingSystem == true)
                 {
@@ -42,7 +43,7 @@ namespace marginstatement
                             {
                                 loLdcommon.gcErrormessage = "You need to enable x64 on IIS Application Pool";
                                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
-                                break;
+                                return;
                             }
                         default:
                             break;
