@@ -31,8 +31,8 @@ namespace example
             Print("J5 POA breakup", loPoabrvalue, loLdcommon);
 
             string lcFilepath = Path.Combine(Path.GetTempPath(), "margin-statements");
-            // the library puts a backslash between the folder and the file's name, as Windows has it
             Directory.CreateDirectory(lcFilepath);
+            // the library puts a backslash between the folder and the file's name, as Windows has it
             File.WriteAllText(lcFilepath + @"\2026_12_10_1_0_1_0_MUMSTMTEQUITIES CASH_7001MS1.pdf_1", "");
             loLdcommon.gcBranchid = "HEAD";
             DataTable loDigitallist = new marginregulatorystatement().Marginclientdigitallist(ldToday, ldToday.AddDays(-1), loLdcommon, 0, 1, "", "", 0, "ORBIT_PROVIDER", lcFilepath,
