@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using apce = Oracle.ManagedDataAccess.Client;
+using Oracle.ManagedDataAccess.Client;
 
 namespace marginstatement
 {
@@ -162,7 +162,7 @@ namespace marginstatement
 
                 lcStmt = lcStmt + " order by M.Clientcode, M.Client_segment ";
 
-                using (apce.OracleDataAdapter loAdapter = loLdcommon.moDataadapter = new apce.OracleDataAdapter(lcStmt, "Data Source=" + loLdcommon.gcSqlsource + "; user id=" + loLdcommon.gcUserid + "; password=" + loLdcommon.gcPassword + "; Pooling = false;"))
+                using (OracleDataAdapter loAdapter = loLdcommon.moDataadapter = new OracleDataAdapter(lcStmt, "Data Source=" + loLdcommon.gcSqlsource + "; user id=" + loLdcommon.gcUserid + "; password=" + loLdcommon.gcPassword + "; Pooling = false;"))
                 {
                     loLdcommon.moDataadapter.Fill(tblCuspabrvalue);
                 }
