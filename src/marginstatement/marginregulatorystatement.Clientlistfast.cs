@@ -575,10 +575,9 @@ namespace marginstatement
                     strsql += " order by client";
                 }
 
-                using (Oracle.ManagedDataAccess.Client.OracleDataAdapter tadap = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(strsql,
+                using (loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(strsql,
                    "Data Source=" + loLdcommon.gcSqlsource + ";User Id=" + loLdcommon.gcUserid + ";Password=" + loLdcommon.gcPassword + ";"))
                 {
-                    loLdcommon.moDataadapter = tadap;
                     loLdcommon.moDataadapter.Fill(tblMarginclient);
                 }
 
@@ -606,7 +605,7 @@ namespace marginstatement
                         @" Ctx+[^()]+\(").Index > 0)
                     {
                         lcmethodname =
-                            System.Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("Ctx", (int)(0)) + 6));
+                            ex.StackTrace.Substring(ex.StackTrace.IndexOf("Ctx", 0) + 6);
                     }
                 }
 

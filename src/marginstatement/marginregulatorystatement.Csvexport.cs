@@ -22,9 +22,7 @@ namespace marginstatement
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
                     loLdcommon.gcErrormessage = ErrorMessage.EN_CON_CLOSE_err;
-                    DataTable loDatatable1;
-                    loDatatable1 = null;
-                    return loDatatable1;
+                    return null;
                 }
 
                 if (Environment.Is64BitOperatingSystem == true)
@@ -34,12 +32,9 @@ namespace marginstatement
                         loLdcommon.gcErrormessage = @"Oracle client is 32 bit we cannot generate Regulator report click valuation report in Integra software to generate the report";
                         if (loLdcommon.gcConn.State == ConnectionState.Open)
                         { loLdcommon.gcConn.Close(); }
-                        DataTable loDatatable1;
-                        loDatatable1 = null;
-                        return loDatatable1;
+                        return null;
                     }
                 }
-                loDatatable = new DataTable();
                 ldDataset = new DataTable();
                 loDatatable = loLdAddon.getSettlementmaster(tnDatasessionid, 9, "", "", 0, tdTodaydate, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
@@ -51,9 +46,7 @@ namespace marginstatement
                     if (ldDataset != null)
                     { ldDataset.Dispose(); ldDataset = null; }
 
-                    DataTable loDatatable1;
-                    loDatatable1 = null;
-                    return loDatatable1;
+                    return null;
                 }
 
                 if (loDatatable.Rows.Count == 0)
@@ -66,9 +59,7 @@ namespace marginstatement
                     if (ldDataset != null)
                     { ldDataset.Dispose(); ldDataset = null; }
 
-                    DataTable loDatatable1;
-                    loDatatable1 = null;
-                    return loDatatable1;
+                    return null;
                 }
 
                 DataTable loDateTable;
@@ -96,9 +87,7 @@ namespace marginstatement
                     if (loDateTable != null)
                     { loDateTable.Dispose(); loDateTable = null; }
 
-                    DataTable loDatatable1;
-                    loDatatable1 = null;
-                    return loDatatable1;
+                    return null;
                 }
 
                 tdBusinessdate = Convert.ToDateTime(loDateTable.Rows[0]["BUSINESS_DATE"]);
@@ -169,9 +158,7 @@ namespace marginstatement
                 {
                     if (loLdcommon.Createdirectory(lcCsvname) == false)
                     {
-                        DataTable loDatatable1;
-                        loDatatable1 = null;
-                        return loDatatable1;
+                        return null;
                     }
                 }
                 string lcCsvfile;
@@ -217,7 +204,7 @@ namespace marginstatement
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "ldclasslibrary.cs:line ").Index > 0)
                     {
-                        lcErrorstring = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("ldclasslibrary.cs:line ", 0) + 23));
+                        lcErrorstring = ex.StackTrace.Substring(ex.StackTrace.IndexOf("ldclasslibrary.cs:line ", 0) + 23);
                     }
                 }
                 loLdcommon.gcErrormessage = "Problem in Margin Regulatory Statement! " + ex.Message + System.Environment.NewLine + " in function " + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + lcErrorstring;
@@ -236,9 +223,7 @@ namespace marginstatement
                 if (loStreamwriter != null)
                 { loStreamwriter.Dispose(); loStreamwriter = null; }
 
-                DataTable loDatatable1;
-                loDatatable1 = null;
-                return loDatatable1;
+                return null;
             }
             finally
             {

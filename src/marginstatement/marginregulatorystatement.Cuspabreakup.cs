@@ -162,7 +162,7 @@ namespace marginstatement
 
                 lcStmt = lcStmt + " order by M.Clientcode, M.Client_segment ";
 
-                using (OracleDataAdapter loAdapter = loLdcommon.moDataadapter = new OracleDataAdapter(lcStmt, "Data Source=" + loLdcommon.gcSqlsource + "; user id=" + loLdcommon.gcUserid + "; password=" + loLdcommon.gcPassword + "; Pooling = false;"))
+                using (loLdcommon.moDataadapter = new OracleDataAdapter(lcStmt, "Data Source=" + loLdcommon.gcSqlsource + "; user id=" + loLdcommon.gcUserid + "; password=" + loLdcommon.gcPassword + "; Pooling = false;"))
                 {
                     loLdcommon.moDataadapter.Fill(tblCuspabrvalue);
                 }
@@ -191,7 +191,7 @@ namespace marginstatement
                     if (loMtch.Index > 0)
                     { // Yes, : User: exist in the End of error string 
 
-                        sqlStmt = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("User:", 0) + 6));
+                        sqlStmt = ex.StackTrace.Substring(ex.StackTrace.IndexOf("User:", 0) + 6);
                     }
                 }
 

@@ -39,9 +39,8 @@ namespace marginstatement
                     }
                 }
 
-                DataTable loExchangebordsettings = new DataTable();
                 DataTable loDt = new DataTable();
-                loExchangebordsettings = loLdAddon.getSettlementmaster(tnDatasessionid,9, "", "", 0, tdTransactiondate, loLdcommon);
+                DataTable loExchangebordsettings = loLdAddon.getSettlementmaster(tnDatasessionid,9, "", "", 0, tdTransactiondate, loLdcommon);
 
                 if(loLdcommon.gcErrormessage.Substring(0,2) != "OK")
                 {
@@ -586,7 +585,7 @@ namespace marginstatement
 
                 loLdcommon.moDataadapter= new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loScript, loLdcommon.gcConn);
                 Bindvalues(loLdcommon.moDataadapter, laClients);
-                int lnFilled = loLdcommon.moDataadapter.Fill(loDt);
+                loLdcommon.moDataadapter.Fill(loDt);
 
                 if (loDt.Rows.Count == 0)
                 {
@@ -607,7 +606,7 @@ namespace marginstatement
                 loScript += "where 1 = 2";
                 loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter= new Oracle.ManagedDataAccess.Client.OracleDataAdapter(loScript, loLdcommon.gcConn);
-                lnFilled = loLdcommon.moDataadapter.Fill(lddigitallist);
+                loLdcommon.moDataadapter.Fill(lddigitallist);
 
                 int lnRow = 0;
                 while (lnRow <= loDt.Rows.Count - 1)
@@ -674,7 +673,7 @@ namespace marginstatement
                 {
                     if (System.Text.RegularExpressions.Regex.Match(loe.StackTrace, @"\.cs:line \d+\s*$").Index > 0)
                     {
-                        lcMethodname = Convert.ToString(loe.StackTrace.Substring(loe.StackTrace.IndexOf(" in",0)+6));
+                        lcMethodname = loe.StackTrace.Substring(loe.StackTrace.IndexOf(" in",0)+6);
                     }
                 }
 

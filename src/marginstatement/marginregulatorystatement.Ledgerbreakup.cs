@@ -221,7 +221,7 @@ namespace marginstatement
                 using (loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, "Data Source=" + loLdcommon.gcSqlsource + ";User Id=" + loLdcommon.gcUserid + ";Password=" + loLdcommon.gcPassword))
                 {
                     Bindvalues(loLdcommon.moDataadapter, laClients);
-                    int liCnt = loLdcommon.moDataadapter.Fill(tblLedbal);
+                    loLdcommon.moDataadapter.Fill(tblLedbal);
                 }
 
                 lcSql = null;
@@ -244,7 +244,7 @@ namespace marginstatement
                 {
                     if (Regex.Match(excep.StackTrace, @"line \d+").Index > 0)
                     {
-                        lcLineno = Convert.ToString(excep.StackTrace.Substring(excep.StackTrace.IndexOf(@"line ", 0) + 5));
+                        lcLineno = excep.StackTrace.Substring(excep.StackTrace.IndexOf(@"line ", 0) + 5);
                     }
                 }
 

@@ -237,11 +237,11 @@ namespace marginstatement
                 }
                 lcSqlstrcode = AppendSqlparts(lcSqlstrcode, 74677, 69196, 74774, 74847, 74918, 74987, 75064, 69480, 69531, 145469, 142205, 69827, 69882, 69933, 70000, 75145);
 
-                using(OracleDataAdapter loDataadapterpara = loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstrcode,  "Data Source=" + loLdcommon.gcSqlsource + ";" + "User Id=" + loLdcommon.gcUserid + ";" + "Password=" + loLdcommon.gcPassword + StringTable.Get(145546)))
+                using(loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstrcode,  "Data Source=" + loLdcommon.gcSqlsource + ";" + "User Id=" + loLdcommon.gcUserid + ";" + "Password=" + loLdcommon.gcPassword + StringTable.Get(145546)))
                 {
                     {
                         Bindvalues(loLdcommon.moDataadapter, laClients);
-                        int loerw = loLdcommon.moDataadapter.Fill(tblPoabrvalue);
+                        loLdcommon.moDataadapter.Fill(tblPoabrvalue);
                     }
                 }
                 lcSqlstrcode = null;
@@ -264,7 +264,7 @@ namespace marginstatement
                 {
                     if (Regex.Match(lex.StackTrace, "line ([0-9]+){1}").Index > 0)
                     {
-                        lccode = Convert.ToString(lex.StackTrace.Substring(lex.StackTrace.IndexOf("line", 0) + 5));
+                        lccode = lex.StackTrace.Substring(lex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
 

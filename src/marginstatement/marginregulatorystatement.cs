@@ -49,7 +49,6 @@ namespace marginstatement
                         return null;
                     }
                 }
-                loTemp = new DataTable();
                 loResult = new DataTable();
                 loTemp = loLdAddon.getSettlementmaster(tnDatasessionid, 9, "", "", 0, tdTransactiondate, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != TranslateLNM.COMM0163)
@@ -739,7 +738,7 @@ namespace marginstatement
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
-                        s3 = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5));
+                        s3 = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
                 loLdcommon.gcErrormessage = TranslateLNM.COMM0753 + ex.Message + Environment.NewLine + TranslateLNM.COMM0344 + MethodBase.GetCurrentMethod().Name + TranslateLNM.COMM0342 + s3;
