@@ -15,7 +15,7 @@ namespace marginstatement
             string lcSqlstring = null;
             tcCsvfile = null;
             StreamWriter loStreamwriter = null;
-            DataTable loDatatable, ldDataset;
+            DataTable loDatatable, loPositions;
 
             try
             {
@@ -35,7 +35,7 @@ namespace marginstatement
                         return null;
                     }
                 }
-                ldDataset = new DataTable();
+                loPositions = new DataTable();
                 loDatatable = loLdAddon.getSettlementmaster(tnDatasessionid, 9, "", "", 0, tdTodaydate, loLdcommon);
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
                 {
@@ -43,8 +43,8 @@ namespace marginstatement
                     { loLdcommon.gcConn.Close(); }
                     if (loDatatable != null)
                     { loDatatable.Dispose(); loDatatable = null; }
-                    if (ldDataset != null)
-                    { ldDataset.Dispose(); ldDataset = null; }
+                    if (loPositions != null)
+                    { loPositions.Dispose(); loPositions = null; }
 
                     return null;
                 }
@@ -56,14 +56,14 @@ namespace marginstatement
                     { loLdcommon.gcConn.Close(); }
                     if (loDatatable != null)
                     { loDatatable.Dispose(); loDatatable = null; }
-                    if (ldDataset != null)
-                    { ldDataset.Dispose(); ldDataset = null; }
+                    if (loPositions != null)
+                    { loPositions.Dispose(); loPositions = null; }
 
                     return null;
                 }
 
                 DataTable loDateTable;
-                DateTime tdBusinessdate;
+                DateTime ldBusinessdate;
                 loDateTable = new DataTable();
 
                 lcSqlstring = string.Empty;
@@ -82,15 +82,15 @@ namespace marginstatement
                     { loLdcommon.gcConn.Close(); }
                     if (loDatatable != null)
                     { loDatatable.Dispose(); loDatatable = null; }
-                    if (ldDataset != null)
-                    { ldDataset.Dispose(); ldDataset = null; }
+                    if (loPositions != null)
+                    { loPositions.Dispose(); loPositions = null; }
                     if (loDateTable != null)
                     { loDateTable.Dispose(); loDateTable = null; }
 
                     return null;
                 }
 
-                tdBusinessdate = Convert.ToDateTime(loDateTable.Rows[0]["BUSINESS_DATE"]);
+                ldBusinessdate = Convert.ToDateTime(loDateTable.Rows[0]["BUSINESS_DATE"]);
                 if (loDateTable != null)
                 { loDateTable.Dispose(); loDateTable = null; }
 
@@ -137,43 +137,43 @@ namespace marginstatement
                 lcSqlstring += @" PNL_ON_MTM    ";
                 lcSqlstring += @" from TEMP_MARGIN_POSITION    ";
                 lcSqlstring += @" where market_id=" + loLdcommon.gcFirmnumber + " ";
-                lcSqlstring += @" AND BUSINESS_DATE=TO_DATE('" + tdBusinessdate.ToString("dd-MMM-yyyy") + @"','dd-Mon-yy') ";
+                lcSqlstring += @" AND BUSINESS_DATE=TO_DATE('" + ldBusinessdate.ToString("dd-MMM-yyyy") + @"','dd-Mon-yy') ";
                 lcSqlstring += @" AND APP='US'   ";
                 loLdcommon.moDataadapter.Dispose();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(ldDataset);
+                loLdcommon.moDataadapter.Fill(loPositions);
 
 
-                string lcCsvname;
-                lcCsvname = string.Empty;
+                string lcCsvfolder;
+                lcCsvfolder = string.Empty;
                 if (tcFilepath.Trim() == "")
                 {
-                    lcCsvname = Path.GetTempPath();
+                    lcCsvfolder = Path.GetTempPath();
                 }
                 else
                 {
-                    lcCsvname = tcFilepath.Trim();
+                    lcCsvfolder = tcFilepath.Trim();
                 }
-                if (Directory.Exists(lcCsvname) == false)
+                if (Directory.Exists(lcCsvfolder) == false)
                 {
-                    if (loLdcommon.Createdirectory(lcCsvname) == false)
+                    if (loLdcommon.Createdirectory(lcCsvfolder) == false)
                     {
                         return null;
                     }
                 }
                 string lcCsvfile;
-                lcCsvfile = lcCsvname + @"\" + loLdcommon.gcUserid.Trim() + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmss") + ".csv";
+                lcCsvfile = lcCsvfolder + @"\" + loLdcommon.gcUserid.Trim() + "_" + System.DateTime.Now.ToString("ddMMyyyyHHmmss") + ".csv";
                 loStreamwriter = new System.IO.StreamWriter(lcCsvfile);
 
-                for (int Counter = 0; Counter <= ldDataset.Rows.Count - 1; Counter++)
+                for (int Counter = 0; Counter <= loPositions.Rows.Count - 1; Counter++)
                 {
                     // a name with a comma or a quote goes in quotes, its quotes doubled, so that it stays one field
-                    string lcCompanyname = Convert.ToString(ldDataset.Rows[Counter]["COMPANY_NAME"]);
+                    string lcCompanyname = Convert.ToString(loPositions.Rows[Counter]["COMPANY_NAME"]);
                     if (lcCompanyname.IndexOfAny(new char[] { ',', '"', '\r', '\n' }) >= 0)
                     {
                         lcCompanyname = "\"" + lcCompanyname.Replace("\"", "\"\"") + "\"";
                     }
-                    loStreamwriter.WriteLine(Convert.ToString(ldDataset.Rows[Counter]["COMPANY_CODE"]) + "," + lcCompanyname + "," + Convert.ToDateTime(ldDataset.Rows[Counter]["EXPIRYDATE"]).ToString("dd-MMM-yyyy") + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["MTMMARGIN"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["TRM_EXPUSR_BUY_QTY"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["AVG_USR_BUY_RATE"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["USR_BUY_VAL"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["TRM_EXPUSR_SELL_QTY"])) + "," + Convert.ToString(Convert.ToDouble(ldDataset.Rows[Counter]["AVG_USR_SELL_RATE"])) + ",");
+                    loStreamwriter.WriteLine(Convert.ToString(loPositions.Rows[Counter]["COMPANY_CODE"]) + "," + lcCompanyname + "," + Convert.ToDateTime(loPositions.Rows[Counter]["EXPIRYDATE"]).ToString("dd-MMM-yyyy") + "," + Convert.ToString(Convert.ToDouble(loPositions.Rows[Counter]["MTMMARGIN"])) + "," + Convert.ToString(Convert.ToDouble(loPositions.Rows[Counter]["TRM_EXPUSR_BUY_QTY"])) + "," + Convert.ToString(Convert.ToDouble(loPositions.Rows[Counter]["AVG_USR_BUY_RATE"])) + "," + Convert.ToString(Convert.ToDouble(loPositions.Rows[Counter]["USR_BUY_VAL"])) + "," + Convert.ToString(Convert.ToDouble(loPositions.Rows[Counter]["TRM_EXPUSR_SELL_QTY"])) + "," + Convert.ToString(Convert.ToDouble(loPositions.Rows[Counter]["AVG_USR_SELL_RATE"])) + ",");
                 }
                 if (loStreamwriter != null)
                 {
@@ -194,7 +194,7 @@ namespace marginstatement
 
 
                 lcSqlstring = null;
-                return ldDataset;
+                return loPositions;
             }
             catch (Exception ex)
             {

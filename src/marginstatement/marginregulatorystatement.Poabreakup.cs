@@ -259,17 +259,17 @@ namespace marginstatement
             catch (Exception lex)
             {
 
-                string lccode = string.Empty;
+                string lcLineno = string.Empty;
                 if (Regex.IsMatch(lex.StackTrace, "line ([0-9]+){1}"))
                 {
                     if (Regex.Match(lex.StackTrace, "line ([0-9]+){1}").Index > 0)
                     {
-                        lccode = lex.StackTrace.Substring(lex.StackTrace.IndexOf("line", 0) + 5);
+                        lcLineno = lex.StackTrace.Substring(lex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
 
 
-                loLdcommon.gcErrormessage = "Error on : " + lex.Message + Environment.NewLine + "On Method :- " + MethodBase.GetCurrentMethod().Name + "  on Line :- " + lccode;
+                loLdcommon.gcErrormessage = "Error on : " + lex.Message + Environment.NewLine + "On Method :- " + MethodBase.GetCurrentMethod().Name + "  on Line :- " + lcLineno;
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, lex.StackTrace, loLdcommon.gcErrormessage, "", StringTable.Get(4653), lcSqlstrcode);
 
                 if (loLdcommon != null)

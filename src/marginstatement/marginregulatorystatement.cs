@@ -733,15 +733,15 @@ namespace marginstatement
             }
             catch (Exception ex)
             {
-                string s3 = string.Empty;
+                string lcLineno = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, "line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
-                        s3 = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
+                        lcLineno = ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 5);
                     }
                 }
-                loLdcommon.gcErrormessage = TranslateLNM.COMM0753 + ex.Message + Environment.NewLine + TranslateLNM.COMM0344 + MethodBase.GetCurrentMethod().Name + TranslateLNM.COMM0342 + s3;
+                loLdcommon.gcErrormessage = TranslateLNM.COMM0753 + ex.Message + Environment.NewLine + TranslateLNM.COMM0344 + MethodBase.GetCurrentMethod().Name + TranslateLNM.COMM0342 + lcLineno;
                 loLdcommon.WriteToErrorLog(
                     MethodBase.GetCurrentMethod().Name,
                     ex.StackTrace,
