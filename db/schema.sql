@@ -12,7 +12,7 @@ create table settlement_master (
     hierarchylevel integer
 );
 
--- J7 excess collateral / call auction breakup
+-- Excess collateral / call auction breakup
 create table cm_sett_mst (sett_no varchar(20), sett_type varchar(5), auction_part varchar(5));
 create table cm_cmbill_mst (bill_no varchar(20), firm_no integer, bill_dt date, sett_no varchar(20), sett_type varchar(5));
 create table cm_bill_det (
@@ -42,7 +42,7 @@ create table client_mst (
     las_client varchar(1)
 );
 
--- J4 margin position CSV export
+-- Margin position CSV export
 create schema custom;
 create table custom.trd_settlor (settlement_no varchar(20), market_id integer, market_type varchar(5), business_date date);
 create table temp_margin_position (
@@ -61,7 +61,7 @@ create table temp_margin_position (
     disp_oclb_port double precision, disp_oclb_amt double precision, elexp_fut_amt double precision, pnl_on_mtm double precision
 );
 
--- J3 ledger balance breakup: the company schema (gcCmpdbf) and the clearing schema (gcCerDbf)
+-- Ledger balance breakup: the company schema (gcCmpdbf) and the clearing schema (gcCerDbf)
 create schema cmpdbf;
 create table cmpdbf.ac_rpt (
     entrydt date, tradedate date, vtyp integer, drcr varchar(1), cltcode varchar(20), party_code varchar(20),
@@ -94,7 +94,7 @@ create table cerdbf.adhocmargin (partycode varchar(20), valuedate date, mrgntrfl
 create function partyname(varchar) returns varchar
     language sql stable as 'select max(party_name) from client_mst where party_cd = $1';
 
--- J2 digital statement list
+-- Digital statement list
 create table marginreport_humo_rs (
     firmnumber varchar(10), branchho varchar(100), branchsubho varchar(30), familyho varchar(30), fh varchar(30),
     loginname varchar(60), dealingofficename varchar(60), clientname varchar(100), clienttype varchar(20),
@@ -128,7 +128,7 @@ create table finmasterattempts (
     sendingcategory integer, subject varchar(200), body varchar(400), slipno varchar(20), save varchar(3)
 );
 
--- J1 client list for margin statements
+-- Client list for margin statements
 create table margin_settlement_nse (
     bse_branchcode varchar(10), fts_clientcode varchar(20), transaction_date date, statement_settlement_code varchar(20),
     introducer_flag varchar(1), mtu_amount double precision, statement_segment_reference varchar(10)
@@ -157,7 +157,7 @@ create table accnt_titles_dly (
     debitorcreditwordfo varchar(20), netdebitcreditword varchar(20)
 );
 
--- J6 fast client list; settlement dates of the market tables are kept as text (dd-Mon-yyyy), which the
+-- Fast client list; settlement dates of the market tables are kept as text (dd-Mon-yyyy), which the
 -- settlement filters list after a '-1'
 create schema market;
 create table market.g_client (
@@ -196,7 +196,7 @@ create function Isecmargineconfirmed(varchar) returns integer
     language sql stable as
     'select case when exists (select 1 from market.g_client where client = $1 and emailconfirmed = ''Y'') then 1 else 0 end';
 
--- J5 POA breakup (besides the J7 tables): MTF funding, the day's POA pledges and early pay-in
+-- POA breakup (besides the excess collateral breakup's tables): MTF funding, the day's POA pledges and early pay-in
 create table mtf_fund_det (
     firm_no integer, fund_dt date, branch_cd varchar(10), party_cd varchar(20), bill_no varchar(20), scrip_cd varchar(20),
     margin_amt double precision, agreement_no varchar(20), sebi_mtf varchar(1)
@@ -220,6 +220,6 @@ create table account_firm_detail (
     firm_bankaccountnumber varchar(30), firm_bankaccounttype varchar(20), firm_bankmicrnumber varchar(20), firm_bankifsc varchar(20),
     firm_code varchar(10), firm_logo varchar(200), firm_sro_name varchar(60)
 );
--- J1 branches of a sub-HO login with more than 75 sub-branches
+-- Client list: branches of a sub-HO login with more than 75 sub-branches
 create table account_branch_master (firm_number varchar(10), bse_branchcode varchar(10));
 create table admin_usercategory_role (user_code varchar(30), bse_branchcode varchar(10));

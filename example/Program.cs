@@ -15,20 +15,20 @@ namespace example
             Ldcommon.ldclasslibrary loLdcommon = Login();
 
             DataTable loClients = new marginregulatorystatement().Marginclientlist(ldToday, ldToday.AddDays(-1), loLdcommon, 1, 1, "", "", 0, 0, 0, 0, new LdAddon.ldclasslibrary(), ldToday, 0);
-            Print("J1 client list for margin statements", loClients, loLdcommon);
+            Print("Client list for margin statements", loClients, loLdcommon);
 
             DataTable loMarginclient = new DataTable();
             new marginregulatorystatement().Marginclientlist_fast(ldToday, loLdcommon, 1, "", "", 0, 0, 0, 0, 0, 0, ref loMarginclient,
                 ",'10-Dec-2026'", ",'09-Dec-2026'", ",'10-Dec-2026'", "");
-            Print("J6 fast client list", loMarginclient, loLdcommon);
+            Print("Fast client list", loMarginclient, loLdcommon);
 
             DataTable loCuspabrvalue = new DataTable();
             new marginregulatorystatement().Marginexcircall_Cuspabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, "", ref loCuspabrvalue);
-            Print("J7 excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);
+            Print("Excess collateral / call auction breakup", loCuspabrvalue, loLdcommon);
 
             DataTable loPoabrvalue = new DataTable();
             new marginregulatorystatement().Marginexcircall_poabreakup(ldToday, "", 0, ldToday, ldToday, loLdcommon, "", 0, 0, 0, 0, 0, "", ref loPoabrvalue, 0);
-            Print("J5 POA breakup", loPoabrvalue, loLdcommon);
+            Print("POA breakup", loPoabrvalue, loLdcommon);
 
             string lcFilepath = Path.Combine(Path.GetTempPath(), "margin-statements");
             Directory.CreateDirectory(lcFilepath);
@@ -37,19 +37,19 @@ namespace example
             loLdcommon.gcBranchid = "HEAD";
             DataTable loDigitallist = new marginregulatorystatement().Marginclientdigitallist(ldToday, ldToday.AddDays(-1), loLdcommon, 0, 1, "", "", 0, "ORBIT_PROVIDER", lcFilepath,
                 0, 0, 0, new LdAddon.ldclasslibrary(), ldToday, 0, 0, 0);
-            Print("J2 digital statement list", loDigitallist, loLdcommon);
+            Print("Digital statement list", loDigitallist, loLdcommon);
 
             loLdcommon.gcConn?.Dispose();
             loLdcommon = Login();
             DataTable loLedbal = new DataTable();
             new marginregulatorystatement().Marginexcircall_ledgerbreakup(ldToday, "'A1001~P2001'", loLdcommon, 0, "", ref loLedbal, 0, ldToday.AddDays(-1), 0, 1);
-            Print("J3 ledger balance breakup, by product", loLedbal, loLdcommon);
+            Print("Ledger balance breakup, by product", loLedbal, loLdcommon);
 
             string lcCsvfile;
             loLdcommon.gcConn?.Dispose();
             loLdcommon = Login();
             DataTable loPositions = new marginregulatorystatement().Margincsvexport(1, "", ldToday, ldToday, ldToday, ldToday, ldToday, loLdcommon, "", out lcCsvfile, 0, new LdAddon.ldclasslibrary(), 0);
-            Print("J4 margin position CSV export", loPositions, loLdcommon);
+            Print("Margin position CSV export", loPositions, loLdcommon);
             Console.WriteLine("written to " + lcCsvfile + Environment.NewLine + File.ReadAllText(lcCsvfile));
         }
 

@@ -1,6 +1,6 @@
 -- Rows for the example: firm 1, Thursday 10 December 2026.
 
--- J7 excess collateral / call auction breakup
+-- Excess collateral / call auction breakup
 delete from cm_sett_mst; delete from cm_cmbill_mst; delete from cm_bill_det;
 delete from fo_sett_mst; delete from fo_cmbill_mst; delete from fo_bill_det;
 delete from client_brok_det; delete from personalmar_hist_mst; delete from mrgemployee.collat_reduc_stmt;
@@ -23,13 +23,13 @@ insert into client_mst values (1, 'MUM', 'A1001', 'ASHA MEHTA', '01/04/2026', '3
                               (1, 'PUN', 'P2001', 'SUNIL RAO', '01/04/2026', '31/03/2027', 'Y'),
                               (1, 'PUN', 'P2002', 'MEERA IYER', '01/04/2026', '31/03/2027', 'N');
 
--- Settlement master of the day and the day before (J1, J2, J4)
+-- Settlement master of the day and the day before (client list, digital statement list, CSV export)
 delete from settlement_master;
 insert into settlement_master values ('1', '10/12/2026', 'S2', 'A', 0, 'BRANCHHO', 'MUM', 1), ('1', '10/12/2026', 'S9', 'B', 20, 'ALL CLIENTS', 'PUN', 2),
                                      ('1', '10/12/2026', 'S7', 'X', 0, 'BRANCHHO', 'MUM', 1),
                                      ('1', '09/12/2026', 'S2', 'A', 0, 'BRANCHHO', 'MUM', 1);
 
--- J1 client list: A1002 is left out by the settlement code S7, P2002 comes in through the flag B code S9
+-- Client list: A1002 is left out by the settlement code S7, P2002 comes in through the flag B code S9
 delete from margin_settlement_nse; delete from transaction_client_info; delete from account_client_detail; delete from admin_client_role;
 delete from langwise_statement_template; delete from langwise_statement_sub_template; delete from accnt_titles_dly;
 insert into margin_settlement_nse values ('MUM', 'A1001', '10/12/2026', 'S1', 'N', 0, 'EQ'), ('MUM', 'A1002', '10/12/2026', 'S7', 'X', 0, 'EQ'),
@@ -41,7 +41,7 @@ insert into admin_client_role values ('MUM', 'A1001', 'ASHA MEHTA', 'asha@exampl
     ('MUM', 'A1002', 'RAVI NAIR', 'ravi@example.com', 'N', 'I', 'Y', 'N'), ('PUN', 'P2002', 'MEERA IYER', 'meera@example.com', 'N', 'I', 'N', 'Y');
 insert into langwise_statement_sub_template values ('1', 'MUM', 'A1001', 1, 1), ('1', 'MUM', 'A1002', 1, 1), ('1', 'PUN', 'P2002', 1, 1);
 
--- J2 digital statement list
+-- Digital statement list
 delete from bitstest_hierarchy_pb; delete from marginreport_humo_rs; delete from clientcontacts; delete from branchho;
 insert into bitstest_hierarchy_pb values ('1', 'MUM', 'BRANCHHO', null, 1, 'FRAME', null), ('1', 'PUN', 'ALL CLIENTS', null, 2, 'FRAME', null);
 insert into marginreport_humo_rs (firmnumber, branchho, branchsubho, familyho, fh, loginname, clientname, clientemailaddress, nameofthescrip,
@@ -50,7 +50,7 @@ insert into marginreport_humo_rs (firmnumber, branchho, branchsubho, familyho, f
            ('1', 'MUM', 'MUM', 'MUM', 'MUM', 'BRANCHHO', 'ASHA MEHTA', 'asha@example.com', 'NIFTY', 'margin statement', '10/12/2026', '7002', 'MS2', 'F&O', 'NORMAL', 'N', 'N', 'Y', 'Y'),
            ('1', 'PUN', 'PUN', 'PUN', 'PUN', 'ALL CLIENTS', 'MEERA IYER', 'meera@example.com', 'TCS', 'margin statement', '10/12/2026', '7003', 'MS3', 'EQUITIES CASH', 'NORMAL', 'N', 'N', 'Y', 'Y');
 
--- J4 margin position CSV export
+-- Margin position CSV export
 delete from custom.trd_settlor; delete from temp_margin_position;
 insert into custom.trd_settlor values ('2026235', 1, 'NR', '10/12/2026');
 insert into temp_margin_position (market_id, business_date, app, company_code, company_name, expirydate, mtmmargin,
@@ -59,7 +59,7 @@ insert into temp_margin_position (market_id, business_date, app, company_code, c
            (1, '10/12/2026', 'US', 'RELI', 'RELIANCE INDUSTRIES', '28/01/2027', -200, 0, 0, 0, 50, 2520),
            (1, '10/12/2026', 'US', 'INFY', 'INFOSYS', '24/12/2026', 300, 40, 1800, 72000, 40, 1810);
 
--- J3 ledger balance breakup (company schema cmpdbf, clearing schema cerdbf)
+-- Ledger balance breakup (company schema cmpdbf, clearing schema cerdbf)
 delete from cmpdbf.ac_rpt; delete from cmpdbf.client; delete from cmpdbf.v_fo_vardtls; delete from cmpdbf.v_varshare; delete from cmpdbf.v_eqcashtrade;
 delete from cerdbf.adm_varcl; delete from cerdbf.bnkbal; delete from cerdbf.adhocmargin;
 insert into cmpdbf.ac_rpt (entrydt, vtyp, drcr, cltcode, party_code, acname, particulars, narration, scrip_cd, series, vamt, isdefaultben) values
@@ -71,7 +71,7 @@ insert into cerdbf.adhocmargin values ('A1002', '10/12/2026', 'D', 5000);
 insert into cmpdbf.v_fo_vardtls values ('A1001', 'ASHA MEHTA', '10/12/2026', '10/12/2026', 'NIFTY', 'FUT', -25, 240, 'RM');
 insert into cmpdbf.v_eqcashtrade values ('P2001', '10/12/2026', 'ITC', 'EQ', -100, 410, 41050, 'BK');
 
--- J6 fast client list (settlements of 10-Dec-2026 and the cash before settlement of 09-Dec-2026)
+-- Fast client list (settlements of 10-Dec-2026 and the cash before settlement of 09-Dec-2026)
 delete from market.g_client; delete from market.g_anglecode; delete from market.g_cashsettlementstatement; delete from market.g_foclientoutstanding_weekly;
 delete from market.g_foineffect; delete from market.g_cashsettlementdetails; delete from market.g_fosettlementdetails; delete from commoncode.vbsglobalsubhoclienttable;
 insert into market.g_anglecode values ('A1', 'Activeflag');
@@ -83,7 +83,7 @@ insert into market.g_cashsettlementstatement values
 insert into market.g_foclientoutstanding_weekly values ('1', 'A1001', 'ASHA MEHTA', '10-Dec-2026', 6000, 0, 0, 0);
 insert into market.g_foineffect values ('1', 'A1002', 'RAVI NAIR', '10-Dec-2026', '09-Dec-2026', 'D', 2500);
 
--- J5 POA breakup (with the J7 bills above): an MTF line funded under SEBI MTF, a POA line and pledge, an early pay-in
+-- POA breakup (with the excess collateral breakup's bills above): an MTF line funded under SEBI MTF, a POA line and pledge, an early pay-in
 delete from mtf_fund_det; delete from poa_pledge_temp; delete from poa_epi_temp;
 insert into cm_bill_det values ('CM0001', 'MUM', 'A1002', 'ITC', 'EQ', 'Y', 60000, 15000, 'N', 'Y', 'N', 'MTF/2026/17', null),
                                ('CM0001', 'PUN', 'P2002', 'HDFC', 'EQ', 'Y', 40000, 4000, 'N', 'N', 'Y', null, 'CNC');
